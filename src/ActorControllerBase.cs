@@ -1,14 +1,10 @@
 using System;
 using System.Collections.Generic;
 using Anims;
-using DG.Tweening;
 using Dreamteck.Splines;
 using Facebook.Unity;
-using Game.Sound;
 using GameUI;
-using Lean.Touch;
 using ToolScripts.Extentions;
-using Ui;
 using UnityEngine;
 using Random = UnityEngine.Random;
 

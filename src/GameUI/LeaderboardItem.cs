@@ -1,4 +1,3 @@
-using ToolScripts.GameBase;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;

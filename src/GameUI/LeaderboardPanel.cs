@@ -1,7 +1,5 @@
 using System;
 using System.Collections.Generic;
-using ToolScripts.GameBase;
-using ToolScripts.UiPanel;
 using UnityEngine;
 using UnityEngine.UI;
 

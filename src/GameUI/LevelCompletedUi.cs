@@ -1,7 +1,4 @@
 using TMPro;
-using ToolScripts.GameBase;
-using ToolScripts.PoolManager;
-using ToolScripts.UiPanel;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -75,8 +72,8 @@ namespace GameUI
             // Gold is hidden when nothing was earned or during a bonus level.
             this.earnedGoldPanel.SetActive(gainedGold > 0 && FirebaseController.BonusLevelOn == false);
 
-            // The wait ends as soon as the bar reports its fill animation as running.
-            BasicCoroutineHandler.Instance.WaitUntil(() => this.progressBarScript.FillAnimRunning, this.UpdateProcessButton);
+            // The wait ends once the bar's fill animation, if one runs, has finished.
+            BasicCoroutineHandler.Instance.WaitUntil(() => !this.progressBarScript.FillAnimRunning, this.UpdateProcessButton);
         }
 
         private void UpdateProcessButton()

@@ -1,5 +1,4 @@
 using TMPro;
-using ToolScripts.UiPanel;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;

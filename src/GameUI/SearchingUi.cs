@@ -3,8 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using TMPro;
 using ToolScripts.Extentions;
-using ToolScripts.GameBase;
-using ToolScripts.UiPanel;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -82,6 +82,7 @@ namespace GameUI
 
         private void Start()
         {
+            Initialize();
             ShowPanel(UiPanelType.MainPanel);
             // Every level initialization sends the UI back to the main menu.
             GamePlayManager.Instance.onLevelInitialized += (level) => ShowPanel(UiPanelType.MainPanel);

@@ -1,0 +1,201 @@
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using GameUI;
+using TMPro;
+using UnityEngine;
+using Object = UnityEngine.Object;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
+
+/// <summary>
+/// Does the engine's part for a player: steps frames of 1/60 s, turns typed actions into input and
+/// prints the shown panel and the texts on screen when they change.
+/// </summary>
+public class GameHost
+{
+    public const float FrameTime = 1 / 60f;
+
+    private readonly TextWriter _output;
+    private readonly Dictionary<Component, string> _shownTexts = new Dictionary<Component, string>();
+    private string _shownPanel = "";
+
+    public GameHost(TextWriter output)
+    {
+        _output = output;
+        Root = SceneBuilder.Build();
+    }
+
+    public GameObject Root { get; }
+
+    public bool Do(string line)
+    {
+        var parts = line.Trim().Split(' ', 3, StringSplitOptions.RemoveEmptyEntries);
+        if (parts.Length == 0)
+            return true;
+        switch (parts[0])
+        {
+            case "wait":
+                Step(Seconds(parts));
+                break;
+            case "hold":
+                Input.SetMouseButton(true);
+                Step(Seconds(parts));
+                Input.SetMouseButton(false);
+                Step(FrameTime);
+                break;
+            case "tap":
+                Input.SetMouseButton(true);
+                Step(FrameTime);
+                Input.SetMouseButton(false);
+                Step(FrameTime);
+                break;
+            case "press":
+                Press(parts.Length > 1 ? parts[1] : "");
+                Step(FrameTime);
+                break;
+            case "type":
+                var field = Find<TMP_InputField>(parts.Length > 1 ? parts[1] : "");
+                if (field != null)
+                {
+                    field.text = parts.Length > 2 ? parts[2] : "";
+                    field.onEndEdit.Invoke(field.text);
+                }
+
+                Step(FrameTime);
+                break;
+            case "key":
+                if (Enum.TryParse<KeyCode>(parts.Length > 1 ? parts[1] : "", true, out var key))
+                    Input.PressKey(key);
+                else
+                    _output.WriteLine("unknown key");
+                Step(FrameTime);
+                break;
+            case "show":
+                Show();
+                break;
+            case "quit":
+                return false;
+            default:
+                _output.WriteLine("unknown action: " + parts[0]);
+                break;
+        }
+
+        return true;
+    }
+
+    public void Step(float seconds)
+    {
+        for (int frames = Mathf.Max(1, Mathf.RoundToInt(seconds / FrameTime)); frames > 0; frames--)
+        {
+            EngineLoop.Step(FrameTime);
+            Report();
+        }
+    }
+
+    private static float Seconds(string[] parts) =>
+        parts.Length > 1 && float.TryParse(parts[1], NumberStyles.Float, CultureInfo.InvariantCulture, out var seconds) ? seconds : 0;
+
+    private T Find<T>(string name) where T : Component
+    {
+        var found = Object.FindObjectsOfType<T>().FirstOrDefault(c => c.name == name);
+        if (found == null)
+            _output.WriteLine($"no {typeof(T).Name} named {name} on screen");
+        return found;
+    }
+
+    private static bool Interactable(Component component)
+    {
+        for (var t = component.transform; t != null; t = t.parent)
+        {
+            var group = t.GetComponent<CanvasGroup>();
+            if (group != null && (!group.interactable || !group.blocksRaycasts))
+                return false;
+        }
+
+        return true;
+    }
+
+    private void Press(string name)
+    {
+        Component target = Object.FindObjectsOfType<Button>().FirstOrDefault(b => b.name == name) ??
+                           (Component)Object.FindObjectsOfType<EventTrigger>().FirstOrDefault(t => t.name == name);
+        if (target == null)
+        {
+            _output.WriteLine($"no button named {name} on screen");
+            return;
+        }
+
+        if (!Interactable(target))
+        {
+            _output.WriteLine($"{name} does not take input now");
+            return;
+        }
+
+        if (target is Button button)
+            button.onClick.Invoke();
+        else
+        {
+            foreach (var entry in ((EventTrigger)target).triggers.Where(e => e.eventID == EventTriggerType.PointerDown).ToList())
+                entry.callback.Invoke(new BaseEventData());
+        }
+    }
+
+    private static string PanelName()
+    {
+        var shown = new List<string>();
+        if (Object.FindObjectOfType<LoadingPanel>() != null)
+            shown.Add("LoadingPanel");
+        shown.AddRange(Object.FindObjectsOfType<UiPanelBase>().Select(p => p.name));
+        if (StoreManager.Instance != null && StoreManager.Instance.storePanel.activeInHierarchy)
+            shown.Add("Store");
+        if (UiManager.Instance != null && UiManager.Instance.rateUsPanel.activeInHierarchy)
+            shown.Add("RateUs");
+        return string.Join(" + ", shown);
+    }
+
+    private static IEnumerable<(Component component, string text)> VisibleTexts() =>
+        Object.FindObjectsOfType<TMP_Text>().Select(t => ((Component)t, t.text))
+            .Concat(Object.FindObjectsOfType<TMP_InputField>().Select(f => ((Component)f, f.text)));
+
+    private void Report()
+    {
+        var panel = PanelName();
+        if (panel != _shownPanel)
+        {
+            _shownPanel = panel;
+            _output.WriteLine("panel: " + panel);
+        }
+
+        var visible = VisibleTexts().ToList();
+        foreach (var component in _shownTexts.Keys.Except(visible.Select(v => v.component)).ToList())
+            _shownTexts.Remove(component);
+        foreach (var (component, text) in visible)
+        {
+            if (_shownTexts.TryGetValue(component, out var last) && last == text)
+                continue;
+            _shownTexts[component] = text;
+            if (text != "")
+                _output.WriteLine($"  {component.name}: {text}");
+        }
+    }
+
+    private void Show()
+    {
+        _output.WriteLine("panel: " + PanelName());
+        foreach (var (component, text) in VisibleTexts().Where(v => v.text != ""))
+            _output.WriteLine($"  {component.name}: {text}");
+        var images = Object.FindObjectsOfType<UiPanelBase>().SelectMany(p => p.GetComponentsInChildren<Image>())
+            .Select(i => i.fillAmount < 1 ? $"{i.name} ({i.fillAmount:0.00} filled)" : i.name);
+        _output.WriteLine("  images: " + string.Join(", ", images));
+        var bar = Object.FindObjectOfType<ProgressBarScript>();
+        if (bar != null)
+            _output.WriteLine($"  progress bar: {bar.filledBarParent.GetComponentsInChildren<Image>().Count(i => i.fillAmount >= 1)} of " +
+                              $"{bar.emptyBarParent.childCount} stages filled");
+        var buttons = Object.FindObjectsOfType<Button>().Where(Interactable).Select(b => b.name)
+            .Concat(Object.FindObjectsOfType<EventTrigger>().Where(Interactable).Select(t => t.name));
+        _output.WriteLine("  buttons: " + string.Join(", ", buttons));
+    }
+}

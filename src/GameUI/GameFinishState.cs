@@ -1,0 +1,9 @@
+namespace GameUI
+{
+    public enum GameFinishState
+    {
+        Failed,
+        LevelCompleted,
+        SeasonCompleted
+    }
+}

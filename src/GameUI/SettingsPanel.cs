@@ -1,0 +1,6 @@
+namespace GameUI
+{
+    public class SettingsPanel : UiPanelBase
+    {
+    }
+}

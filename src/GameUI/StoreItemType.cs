@@ -1,0 +1,9 @@
+namespace GameUI
+{
+    public enum StoreItemType
+    {
+        Character,
+        SkinTexture,
+        FinishDance
+    }
+}

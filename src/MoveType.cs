@@ -1,0 +1,13 @@
+public enum MoveType
+{
+    run,
+    unbalancedRun,
+    climbUp,
+    climbForward,
+    ladder,
+    rope,
+    zipline,
+    ramp,
+    swing,
+    dance
+}

@@ -1,0 +1,7 @@
+public enum PointState
+{
+    onGround,
+    onAir,
+    onRamp,
+    finished
+}

@@ -1,0 +1,10 @@
+using System;
+
+namespace ToolScripts
+{
+    [Flags]
+    public enum AnimationConstraints
+    {
+        None = 0
+    }
+}

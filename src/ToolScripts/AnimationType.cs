@@ -1,0 +1,9 @@
+namespace ToolScripts
+{
+    public enum AnimationType
+    {
+        Move,
+        Rotate,
+        Scale
+    }
+}

@@ -1,0 +1,9 @@
+namespace ToolScripts
+{
+    public enum LoopType
+    {
+        Once,
+        Loop,
+        PingPong
+    }
+}

@@ -1,0 +1,165 @@
+// Stand-in for the engine's Transform and RectTransform: a local position, rotation and scale in a
+// parent hierarchy.
+using System.Collections;
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+    public class Transform : Component, IEnumerable
+    {
+        internal readonly List<Transform> children = new List<Transform>();
+        private Transform _parent;
+        private Vector3 _localPosition;
+        private Quaternion _localRotation = Quaternion.identity;
+        private Vector3 _localScale = Vector3.one;
+        private Vector3 _eulerHint;
+        private Quaternion _eulerHintRotation;
+
+        public Transform parent
+        {
+            get => _parent;
+            set => SetParent(value, true);
+        }
+
+        public int childCount => children.Count;
+
+        public Transform GetChild(int index) => children[index];
+
+        public IEnumerator GetEnumerator() => children.ToArray().GetEnumerator();
+
+        public void SetParent(Transform newParent, bool worldPositionStays = true)
+        {
+            if (newParent == _parent)
+                return;
+            bool wasActive = gameObject.activeInHierarchy;
+            var position = this.position;
+            var rotation = this.rotation;
+            var scale = lossyScale;
+            _parent?.children.Remove(this);
+            _parent = newParent;
+            _parent?.children.Add(this);
+            if (worldPositionStays)
+            {
+                this.position = position;
+                this.rotation = rotation;
+                var parentScale = _parent == null ? Vector3.one : _parent.lossyScale;
+                _localScale = new Vector3(scale.x / parentScale.x, scale.y / parentScale.y, scale.z / parentScale.z);
+            }
+
+            Engine.HierarchyActivityChanged(gameObject, wasActive);
+        }
+
+        internal void CopyFrom(Transform other)
+        {
+            _localPosition = other._localPosition;
+            _localRotation = other._localRotation;
+            _localScale = other._localScale;
+            _parent = other._parent;
+            if (_parent != null)
+                _parent.children[_parent.children.IndexOf(other)] = this;
+            foreach (var child in other.children)
+            {
+                child._parent = this;
+                children.Add(child);
+            }
+        }
+
+        internal void SetParentWithoutNotify(Transform newParent)
+        {
+            _parent?.children.Remove(this);
+            _parent = newParent;
+            newParent?.children.Add(this);
+        }
+
+        public Vector3 localPosition
+        {
+            get => _localPosition;
+            set => _localPosition = value;
+        }
+
+        public Quaternion localRotation
+        {
+            get => _localRotation;
+            set => _localRotation = value;
+        }
+
+        public Vector3 localScale
+        {
+            get => _localScale;
+            set => _localScale = value;
+        }
+
+        public Vector3 position
+        {
+            get => _parent == null ? _localPosition : _parent.TransformPoint(_localPosition);
+            set => _localPosition = _parent == null ? value : _parent.InverseTransformPoint(value);
+        }
+
+        public Quaternion rotation
+        {
+            get => _parent == null ? _localRotation : _parent.rotation * _localRotation;
+            set => _localRotation = _parent == null ? value : Quaternion.Inverse(_parent.rotation) * value;
+        }
+
+        public Vector3 localEulerAngles
+        {
+            get => _localRotation == _eulerHintRotation ? _eulerHint : _localRotation.eulerAngles;
+            set
+            {
+                _localRotation = Quaternion.Euler(value);
+                _eulerHintRotation = _localRotation;
+                _eulerHint = new Vector3(Mathf.Repeat(value.x, 360), Mathf.Repeat(value.y, 360), Mathf.Repeat(value.z, 360));
+            }
+        }
+
+        public Vector3 eulerAngles
+        {
+            get => _parent == null ? localEulerAngles : rotation.eulerAngles;
+            set
+            {
+                if (_parent == null)
+                    localEulerAngles = value;
+                else
+                    rotation = Quaternion.Euler(value);
+            }
+        }
+
+        public Vector3 lossyScale => _parent == null ? _localScale : Vector3.Scale(_parent.lossyScale, _localScale);
+
+        public Vector3 forward
+        {
+            get => rotation * Vector3.forward;
+            set
+            {
+                if (value.sqrMagnitude > 0)
+                    rotation = Quaternion.LookRotation(value);
+            }
+        }
+
+        public Vector3 up => rotation * Vector3.up;
+
+        public Vector3 right => rotation * Vector3.right;
+
+        public Vector3 TransformPoint(Vector3 point)
+        {
+            var local = _localPosition + _localRotation * Vector3.Scale(_localScale, point);
+            return _parent == null ? local : _parent.TransformPoint(local);
+        }
+
+        public Vector3 InverseTransformPoint(Vector3 point)
+        {
+            var inParent = _parent == null ? point : _parent.InverseTransformPoint(point);
+            var unrotated = Quaternion.Inverse(_localRotation) * (inParent - _localPosition);
+            return new Vector3(unrotated.x / _localScale.x, unrotated.y / _localScale.y, unrotated.z / _localScale.z);
+        }
+
+        public Vector3 TransformDirection(Vector3 direction) => rotation * direction;
+    }
+
+    public class RectTransform : Transform
+    {
+        public Vector2 sizeDelta;
+        public Vector2 pivot = new Vector2(0.5f, 0.5f);
+        public Vector3 anchoredPosition3D;
+    }
+}
