@@ -156,9 +156,22 @@ public class GameHost
         return string.Join(" + ", shown);
     }
 
+    private static bool Faded(Component component)
+    {
+        for (var t = component.transform; t != null; t = t.parent)
+        {
+            var group = t.GetComponent<CanvasGroup>();
+            if (group != null && group.alpha <= 0)
+                return true;
+        }
+
+        return false;
+    }
+
     private static IEnumerable<(Component component, string text)> VisibleTexts() =>
         Object.FindObjectsOfType<TMP_Text>().Select(t => ((Component)t, t.text))
-            .Concat(Object.FindObjectsOfType<TMP_InputField>().Select(f => ((Component)f, f.text)));
+            .Concat(Object.FindObjectsOfType<TMP_InputField>().Select(f => ((Component)f, f.text)))
+            .Where(v => !Faded(v.Item1));
 
     private void Report()
     {
@@ -194,6 +207,9 @@ public class GameHost
         if (bar != null)
             _output.WriteLine($"  progress bar: {bar.filledBarParent.GetComponentsInChildren<Image>().Count(i => i.fillAmount >= 1)} of " +
                               $"{bar.emptyBarParent.childCount} stages filled");
+        var player = PlayerController.Instance.playerData;
+        _output.WriteLine($"  player: {player.name}, character {player.characterTypeId}, skin {player.skinTexture?.name} " +
+                          $"(shirt {player.skinColor}), finish dance {player.finishAnimationId}");
         var buttons = Object.FindObjectsOfType<Button>().Where(Interactable).Select(b => b.name)
             .Concat(Object.FindObjectsOfType<EventTrigger>().Where(Interactable).Select(t => t.name));
         _output.WriteLine("  buttons: " + string.Join(", ", buttons));

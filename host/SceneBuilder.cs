@@ -123,6 +123,7 @@ public static class SceneBuilder
         var handBody = hands.AddComponent<Rigidbody>();
         handBody.useGravity = false;
         handBody.isKinematic = true;
+        Box("Feet", inner.transform, new Vector3(0, 0.1f, 0), new Vector3(0.3f, 0.2f, 0.3f));
         var mesh = Node("Mesh", inner.transform, typeof(SkinnedMeshRenderer)).GetComponent<SkinnedMeshRenderer>();
         mesh.sharedMaterial = new Material { name = "Character" + id };
 

@@ -23,19 +23,20 @@ public static class StageBuilder
         });
 
         var left = Stage(holder, 5, StageScript.StageDirection.Left, stages, V(0, 0, 0), V(0, 0, 5), V(-5, 0, 10));
-        var spinner = Node("Spinner", left.transform);
-        spinner.transform.localPosition = V(0, 0, 3);
-        Box("SpinningBar", spinner.transform, V(0, 0.5f, 0), V(2.4f, 0.3f, 0.2f), "Obstacle");
-        Animate(spinner, LoopType.Loop, 0.25f, false, new AnimationData
+        var gate = Node("Gate", left.transform);
+        gate.transform.localPosition = V(-1, 0, 3);
+        Box("GateArm", gate.transform, V(0.9f, 0.5f, 0), V(1.8f, 0.3f, 0.2f), "Obstacle");
+        Animate(gate, LoopType.Loop, 0.5f, false, new AnimationData
         {
-            transform = spinner.transform, animationType = AnimationType.Rotate, destValue = V(0, 90, 0), incremental = true
+            transform = gate.transform, animationType = AnimationType.Rotate, destValue = V(0, 90, 0), incremental = true
         });
 
         var right = Stage(holder, 6, StageScript.StageDirection.Right, stages, V(0, 0, 0), V(0, 0, 5), V(5, 0, 10));
-        var block = Box("GrowingBlock", right.transform, V(0, 0.5f, 3), V(1, 1, 1), "Obstacle");
+        var block = Box("RisingBlock", right.transform, V(0, -1, 3), V(2.4f, 1, 0.4f), "Obstacle");
+        block.GetComponent<BoxCollider>().center = V(0, 0.5f, 0);
         Animate(block, LoopType.PingPong, 0.5f, false, new AnimationData
         {
-            transform = block.transform, animationType = AnimationType.Scale, startValue = V(0.2f, 1, 0.4f), destValue = V(2.4f, 1, 0.4f)
+            transform = block.transform, animationType = AnimationType.Scale, startValue = V(1, 0.5f, 1), destValue = V(1, 2.5f, 1)
         });
 
         Section(Stage(holder, 9, StageScript.StageDirection.Straight, stages, V(0, 0, 0), V(0, 0, 4), V(0, 3, 4), V(0, 3, 8)),
@@ -63,16 +64,15 @@ public static class StageBuilder
         stages.Add(BuildRampStage(holder));
 
         var swing = Stage(holder, 16, StageScript.StageDirection.Straight, stages, V(0, 0, 0), V(0, 0, 3), V(0, 0, 9), V(0, 0, 12));
-        Section(swing, MoveType.swing, 3, 9);
+        Section(swing, MoveType.swing, 3, 8.5f);
         Box("GroundBefore", swing.transform, V(0, -0.25f, 1.5f), V(3, 0.5f, 3), "Ground");
         Box("GroundAfter", swing.transform, V(0, -0.25f, 10.5f), V(3, 0.5f, 3), "Ground");
         var pivot = Node("SwingPivot", swing.transform);
-        pivot.transform.localPosition = V(0, 5, 6);
+        pivot.transform.localPosition = V(0, 4.5f, 6);
         var rod = Node("SwingRod", pivot.transform, typeof(CapsuleCollider));
         rod.tag = "Swing";
-        rod.transform.localPosition = V(0, -2.6f, 0);
+        rod.transform.localPosition = V(0, -2.5f, 0);
         rod.GetComponent<CapsuleCollider>().radius = 0.3f;
-        rod.GetComponent<CapsuleCollider>().height = 1;
         Animate(pivot, LoopType.PingPong, 0.5f, false, new AnimationData
         {
             transform = pivot.transform, animationType = AnimationType.Rotate, startValue = V(40, 0, 0), destValue = V(-40, 0, 0)
@@ -95,7 +95,8 @@ public static class StageBuilder
         var cannonStage = Stage(holder, 19, StageScript.StageDirection.Straight, stages, V(0, 0, 0), V(0, 0, 12));
         Box("CannonGround", cannonStage.transform, V(0, -0.25f, 6), V(3, 0.5f, 12), "Ground");
         var cannon = Node("Cannon", cannonStage.transform, typeof(CannonScript)).GetComponent<CannonScript>();
-        cannon.transform.localPosition = V(0, 0, 11);
+        cannon.transform.localPosition = V(1.4f, 0, 6);
+        cannon.transform.localEulerAngles = V(0, -90, 0);
         var barrel = Node("Barrel", cannon.transform);
         cannon.cannonAnimation = Animate(barrel, LoopType.Loop, 0.5f, false, new AnimationData
         {
@@ -103,8 +104,8 @@ public static class StageBuilder
         });
         var ball = Node("CannonBall", cannonStage.transform, typeof(SphereCollider), typeof(Rigidbody), typeof(CannonReflect), typeof(MeshRenderer));
         ball.tag = "Obstacle";
-        ball.transform.localPosition = V(0, 0.6f, 10.5f);
-        ball.transform.localEulerAngles = V(0, 180, 0);
+        ball.transform.localPosition = V(1.4f, 0.6f, 6);
+        ball.transform.localEulerAngles = V(0, -90, 0);
         ball.GetComponent<SphereCollider>().radius = 0.25f;
         ball.GetComponent<Rigidbody>().mass = 1000;
         cannon.balls = new List<GameObject> { ball };
@@ -127,7 +128,7 @@ public static class StageBuilder
             var obstacle = Box("BonusObstacle" + z, stage.transform, V(0, 0.9f, z - 5), V(0.4f, 1.8f, 0.4f), "Obstacle");
             Animate(obstacle, LoopType.PingPong, 0.5f, true, new AnimationData
             {
-                transform = obstacle.transform, animationType = AnimationType.Move, startValue = V(-1.5f, 0.9f, z - 5), destValue = V(1.5f, 0.9f, z - 5)
+                transform = obstacle.transform, animationType = AnimationType.Move, startValue = V(-1.4f, 0.9f, z - 5), destValue = V(-0.2f, 0.9f, z - 5)
             });
         }
 
@@ -144,7 +145,7 @@ public static class StageBuilder
         simulation.gravity = 3.5f;
         for (int i = 0; i < 7; i++)
             Box("Ramp" + i, recorder.transform, V(0, -0.05f - 3f * i / 7, 3.5f + i), V(3, 0.1f, 1), "Ramp");
-        Box("RampGround", recorder.transform, V(0, -3.25f, 12), V(3, 0.5f, 4), "Ground");
+        Box("RampGround", recorder.transform, V(0, -3.25f, 12), V(3, 0.5f, 6), "Ground");
         var testPlayer = Node("TestPlayer", recorder.transform, typeof(SphereCollider), typeof(Rigidbody));
         testPlayer.transform.localPosition = V(0, 0.1f, 3);
         testPlayer.GetComponent<Rigidbody>().useGravity = false;

@@ -49,6 +49,7 @@ public class BonusLevelCharactersController : MonoBehaviour
             {
                 actor.SetCharacterType(CharacterType.Character_0);
                 actor.SetVisible(true);
+                actor.SetActive(true);
             }
         };
     }

@@ -44,7 +44,7 @@ namespace AI
                     JumpToSwing();
                 }
             }
-            else if (Physics.Raycast(transform.position + Vector3.up * 0.5f, transform.forward, out var hit, 1.5f) &&
+            else if (Physics.Raycast(SelectedCharacter.InnerGameObject.transform.position + Vector3.up * 0.5f, transform.forward, out var hit, 1.5f) &&
                      hit.collider.transform.CompareTag("Obstacle"))
             {
                 // The mistake is drawn once per obstacle, not once per frame.

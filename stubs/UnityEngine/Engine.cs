@@ -57,10 +57,8 @@ namespace UnityEngine
 
         internal static void Reset()
         {
-            foreach (var go in GameObjects)
-                go.destroyed = true;
-            foreach (var c in Components)
-                c.destroyed = true;
+            foreach (var go in GameObjects.Where(g => g.transform.parent == null).ToList())
+                DestroyNow(go);
             GameObjects.Clear();
             Components.Clear();
             Behaviours.Clear();
