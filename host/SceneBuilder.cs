@@ -102,6 +102,7 @@ public static class SceneBuilder
         body.mass = 0.1f;
         var actor = (ActorControllerBase)go.AddComponent(controller);
         actor.characters = characterIds.Select(id => BuildCharacter(go.transform, id, lane)).ToList();
+        actor.characters.Skip(1).ToList().ForEach(character => character.gameObject.SetActive(false));
         return actor;
     }
 

@@ -83,8 +83,8 @@ public static class StageBuilder
         Section(beam, MoveType.unbalancedRun, 0.5f, 9.5f);
 
         var fallingRoad = Stage(holder, 18, StageScript.StageDirection.Straight, stages, V(0, 0, 0), V(0, 0, 10));
-        var road = Box("FallingRoad", fallingRoad.transform, V(0, 0, 0), V(2.4f, 1, 2), "FallingRoad", true);
-        road.GetComponent<BoxCollider>().center = V(0, 0.5f, 1);
+        var road = Box("FallingRoad", fallingRoad.transform, V(0, 0, 0), V(2.4f, 1, 1), "FallingRoad", true);
+        road.GetComponent<BoxCollider>().center = V(0, 0.5f, 2);
         Point("EdgeLeft", road.transform, V(-1.5f, 0, 5));
         Point("EdgeRight", road.transform, V(1.5f, 0, 5));
         Point("RoadStart", road.transform, V(0, 0, 1));

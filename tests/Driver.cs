@@ -16,7 +16,7 @@ internal static class Driver
 {
     public static GameHost Start(string config = null, string prefsFile = null, params (string key, object value)[] prefs)
     {
-        EngineLoop.Reset();
+        NewSession();
         if (prefsFile != null)
             PlayerPrefs.Load(prefsFile);
         string file = null;
@@ -38,6 +38,13 @@ internal static class Driver
         var host = new GameHost(TextWriter.Null);
         host.Step(3.5f);
         return host;
+    }
+
+    /// <summary>A new app session: a fresh engine, and the ads' static flags as a new process has them.</summary>
+    public static void NewSession()
+    {
+        EngineLoop.Reset();
+        AdManager._rewardedAvailable = AdManager._interstitialAvailable = false;
     }
 
     /// <summary>A config whose level list starts with the given "id.stage.stage" levels, in order.</summary>

@@ -18,7 +18,7 @@ public class JobTests
     [Fact]
     public void StartUpShowsTheLoadingScreenThenTheMainMenuWithDefaults()
     {
-        EngineLoop.Reset();
+        NewSession();
         System.Environment.SetEnvironmentVariable("REMOTE_CONFIG_FILE", null);
         var host = new GameHost(TextWriter.Null);
         host.Step(1.5f);
