@@ -23,7 +23,7 @@ public class RaceRulesTests
         {
             var end = stages[i - 1].splineComputer.Evaluate(1);
             Assert.True(Vector3.Distance(end.position, stages[i].transform.position) < 1e-4f);
-            Assert.True(Vector3.Angle(end.direction, stages[i].transform.forward) < 0.01f);
+            Assert.True(Vector3.Distance(end.direction, stages[i].transform.forward) < 1e-4f);
         }
 
         Assert.Equal(new[] { false, false, true }, stages.Select(s => s.finalStage));

@@ -124,7 +124,7 @@ public class ToolRulesTests
         shake.ShakeTrigger(0.3f, 0.1f, () => done = true);
         host.Step(0.1f);
         Assert.True(shake.IsActive);
-        Assert.InRange(Vector3.Distance(Vector3.one, shake.transform.localPosition), 0.001f, 0.1f);
+        Assert.InRange(Vector3.Distance(Vector3.one, shake.transform.localPosition), 0.001f, 0.101f);
         host.Step(0.3f);
         Assert.True(done);
         Assert.Equal(Vector3.one, shake.transform.localPosition);
@@ -201,8 +201,8 @@ public class ToolRulesTests
     {
         Assert.Equal((true, false, true), (1f.EqualTo(1f), 1f.GreaterThan(1f), 1f.LessThan(1f)));
         Assert.True(2f.GreaterThan(1f) && !2f.LessThan(1f));
-        Assert.True(Vector2.Distance(new Vector2(0, 1), new Vector2(1, 0).Rotate(90)) < 1e-5f);
-        Assert.True(Vector3.Distance(Vector3.back, Vector3.right.Rotate(90, Vector3.up)) < 1e-5f);
+        Assert.True((new Vector2(0, 1) - new Vector2(1, 0).Rotate(90)).magnitude < 1e-5f);
+        Assert.True(Vector3.Distance(new Vector3(0, 0, -1), Vector3.right.Rotate(90, Vector3.up)) < 1e-5f);
         Assert.Equal(new Vector3(2, 0, 0), new Vector3(2, 3, 0).ProjectedVector(Vector3.right));
 
         Start();

@@ -76,8 +76,6 @@ namespace Firebase.RemoteConfig
 
         public double DoubleValue =>
             double.TryParse(StringValue, NumberStyles.Float, CultureInfo.InvariantCulture, out double value) ? value : 0;
-
-        public bool BooleanValue => StringValue == "true" || StringValue == "1";
     }
 
     public static class FirebaseRemoteConfig

@@ -47,86 +47,35 @@ public class MoPubBase
 
 public static class MoPubManager
 {
-    public static event Action<string> OnSdkInitalizedEvent;
+    public static Action<string> OnSdkInitalizedEvent;
 
-    public static event Action<MoPubBase.Consent.Status, MoPubBase.Consent.Status, bool> OnConsentStatusChangedEvent;
-    public static event Action OnConsentDialogLoadedEvent;
-    public static event Action<string> OnConsentDialogFailedEvent;
-    public static event Action OnConsentDialogShownEvent;
+    public static Action<MoPubBase.Consent.Status, MoPubBase.Consent.Status, bool> OnConsentStatusChangedEvent;
+    public static Action OnConsentDialogLoadedEvent;
+    public static Action<string> OnConsentDialogFailedEvent;
+    public static Action OnConsentDialogShownEvent;
 
-    public static event Action<string, float> OnAdLoadedEvent;
-    public static event Action<string, string> OnAdFailedEvent;
-    public static event Action<string> OnAdClickedEvent;
-    public static event Action<string> OnAdExpandedEvent;
-    public static event Action<string> OnAdCollapsedEvent;
+    public static Action<string, float> OnAdLoadedEvent;
+    public static Action<string, string> OnAdFailedEvent;
+    public static Action<string> OnAdClickedEvent;
+    public static Action<string> OnAdExpandedEvent;
+    public static Action<string> OnAdCollapsedEvent;
 
-    public static event Action<string> OnInterstitialLoadedEvent;
-    public static event Action<string, string> OnInterstitialFailedEvent;
-    public static event Action<string> OnInterstitialShownEvent;
-    public static event Action<string> OnInterstitialClickedEvent;
-    public static event Action<string> OnInterstitialDismissedEvent;
-    public static event Action<string> OnInterstitialExpiredEvent;
+    public static Action<string> OnInterstitialLoadedEvent;
+    public static Action<string, string> OnInterstitialFailedEvent;
+    public static Action<string> OnInterstitialShownEvent;
+    public static Action<string> OnInterstitialClickedEvent;
+    public static Action<string> OnInterstitialDismissedEvent;
+    public static Action<string> OnInterstitialExpiredEvent;
 
-    public static event Action<string> OnRewardedVideoLoadedEvent;
-    public static event Action<string, string> OnRewardedVideoFailedEvent;
-    public static event Action<string> OnRewardedVideoExpiredEvent;
-    public static event Action<string> OnRewardedVideoShownEvent;
-    public static event Action<string> OnRewardedVideoClickedEvent;
-    public static event Action<string, string> OnRewardedVideoFailedToPlayEvent;
-    public static event Action<string, string, float> OnRewardedVideoReceivedRewardEvent;
-    public static event Action<string> OnRewardedVideoClosedEvent;
-    public static event Action<string> OnRewardedVideoLeavingApplicationEvent;
-
-    internal static void RaiseSdkInitialized(string adUnitId)
-    {
-        OnSdkInitalizedEvent?.Invoke(adUnitId);
-    }
-
-    internal static void RaiseConsentStatusChanged(MoPubBase.Consent.Status oldStatus,
-        MoPubBase.Consent.Status newStatus, bool canCollectPersonalInfo)
-    {
-        OnConsentStatusChangedEvent?.Invoke(oldStatus, newStatus, canCollectPersonalInfo);
-    }
-
-    internal static void RaiseAdLoaded(string adUnitId, float height)
-    {
-        OnAdLoadedEvent?.Invoke(adUnitId, height);
-    }
-
-    internal static void RaiseInterstitialLoaded(string adUnitId)
-    {
-        OnInterstitialLoadedEvent?.Invoke(adUnitId);
-    }
-
-    internal static void RaiseInterstitialShown(string adUnitId)
-    {
-        OnInterstitialShownEvent?.Invoke(adUnitId);
-    }
-
-    internal static void RaiseInterstitialDismissed(string adUnitId)
-    {
-        OnInterstitialDismissedEvent?.Invoke(adUnitId);
-    }
-
-    internal static void RaiseRewardedVideoLoaded(string adUnitId)
-    {
-        OnRewardedVideoLoadedEvent?.Invoke(adUnitId);
-    }
-
-    internal static void RaiseRewardedVideoShown(string adUnitId)
-    {
-        OnRewardedVideoShownEvent?.Invoke(adUnitId);
-    }
-
-    internal static void RaiseRewardedVideoReceivedReward(string adUnitId, string label, float amount)
-    {
-        OnRewardedVideoReceivedRewardEvent?.Invoke(adUnitId, label, amount);
-    }
-
-    internal static void RaiseRewardedVideoClosed(string adUnitId)
-    {
-        OnRewardedVideoClosedEvent?.Invoke(adUnitId);
-    }
+    public static Action<string> OnRewardedVideoLoadedEvent;
+    public static Action<string, string> OnRewardedVideoFailedEvent;
+    public static Action<string> OnRewardedVideoExpiredEvent;
+    public static Action<string> OnRewardedVideoShownEvent;
+    public static Action<string> OnRewardedVideoClickedEvent;
+    public static Action<string, string> OnRewardedVideoFailedToPlayEvent;
+    public static Action<string, string, float> OnRewardedVideoReceivedRewardEvent;
+    public static Action<string> OnRewardedVideoClosedEvent;
+    public static Action<string> OnRewardedVideoLeavingApplicationEvent;
 
     internal static void Reset()
     {
@@ -166,7 +115,7 @@ public static class MoPubAndroid
         {
             MoPubBase.Consent.Status oldStatus = CurrentConsentStatus;
             CurrentConsentStatus = MoPubBase.Consent.Status.Consented;
-            MoPubManager.RaiseConsentStatusChanged(oldStatus, CurrentConsentStatus, true);
+            MoPubManager.OnConsentStatusChangedEvent?.Invoke(oldStatus, CurrentConsentStatus, true);
         }
     }
 
@@ -182,7 +131,7 @@ public static class MoPubAndroid
 
     public static void InitializeSdk(MoPubBase.SdkConfiguration sdkConfiguration)
     {
-        MoPubManager.RaiseSdkInitialized(sdkConfiguration.AdUnitId);
+        MoPubManager.OnSdkInitalizedEvent?.Invoke(sdkConfiguration.AdUnitId);
     }
 
     public static void LoadBannerPluginsForAdUnits(string[] adUnitIds)
@@ -199,36 +148,36 @@ public static class MoPubAndroid
 
     public static void RequestInterstitialAd(string adUnitId)
     {
-        MoPubManager.RaiseInterstitialLoaded(adUnitId);
+        MoPubManager.OnInterstitialLoadedEvent?.Invoke(adUnitId);
     }
 
     public static void ShowInterstitialAd(string adUnitId)
     {
         Console.WriteLine("ads: interstitial shown");
-        MoPubManager.RaiseInterstitialShown(adUnitId);
-        MoPubManager.RaiseInterstitialDismissed(adUnitId);
+        MoPubManager.OnInterstitialShownEvent?.Invoke(adUnitId);
+        MoPubManager.OnInterstitialDismissedEvent?.Invoke(adUnitId);
     }
 
     public static void RequestRewardedVideo(string adUnitId, List<object> mediationSettings = null,
         string keywords = null, string userDataKeywords = null, double latitude = 99999,
         double longitude = 99999, string customerId = null)
     {
-        MoPubManager.RaiseRewardedVideoLoaded(adUnitId);
+        MoPubManager.OnRewardedVideoLoadedEvent?.Invoke(adUnitId);
     }
 
     public static void ShowRewardedVideo(string adUnitId)
     {
         Console.WriteLine("ads: rewarded video shown");
-        MoPubManager.RaiseRewardedVideoShown(adUnitId);
-        MoPubManager.RaiseRewardedVideoReceivedReward(adUnitId, "", 1);
-        MoPubManager.RaiseRewardedVideoClosed(adUnitId);
+        MoPubManager.OnRewardedVideoShownEvent?.Invoke(adUnitId);
+        MoPubManager.OnRewardedVideoReceivedRewardEvent?.Invoke(adUnitId, "", 1);
+        MoPubManager.OnRewardedVideoClosedEvent?.Invoke(adUnitId);
     }
 
     public static void CreateBanner(string adUnitId, MoPubBase.AdPosition position)
     {
         Console.WriteLine("ads: banner shown");
         BannerShown = true;
-        MoPubManager.RaiseAdLoaded(adUnitId, 50);
+        MoPubManager.OnAdLoadedEvent?.Invoke(adUnitId, 50);
     }
 
     public static void DestroyBanner(string adUnitId)

@@ -32,14 +32,10 @@ namespace UnityEngine
                 t.position = position.Value;
                 t.rotation = rotation.Value;
             }
-            else if (parent == null)
+            else
             {
                 t.localPosition = sourceRoot.transform.position;
                 t.localRotation = sourceRoot.transform.rotation;
-            }
-            else
-            {
-                t.SetParentWithoutNotify(parent);
             }
 
             if (cloneRoot.activeInHierarchy)

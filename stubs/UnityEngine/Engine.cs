@@ -81,7 +81,6 @@ namespace UnityEngine
             Facebook.Unity.FB.Reset();
             MoPubManager.Reset();
             MoPubAndroid.Reset();
-            PresageLib.Presage.Reset();
         }
 
         internal static void Register(GameObject go) => GameObjects.Add(go);

@@ -38,8 +38,6 @@ namespace UnityEngine
 
         public static T Instantiate<T>(T original) where T : Object => Cloner.Instantiate(original, null, null, null);
 
-        public static T Instantiate<T>(T original, Transform parent) where T : Object => Cloner.Instantiate(original, null, null, parent);
-
         public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object =>
             Cloner.Instantiate(original, position, rotation, null);
 
@@ -62,10 +60,6 @@ namespace UnityEngine
     {
         internal readonly List<Component> components = new List<Component>();
         private bool _activeSelf = true;
-
-        public GameObject() : this("New Game Object")
-        {
-        }
 
         public GameObject(string name) : this(name, Type.EmptyTypes)
         {
@@ -188,10 +182,6 @@ namespace UnityEngine
         public bool CompareTag(string value) => gameObject.CompareTag(value);
 
         public T GetComponent<T>() => gameObject.GetComponent<T>();
-
-        public Component GetComponent(Type type) => gameObject.GetComponent(type);
-
-        public T[] GetComponents<T>() => gameObject.GetComponents<T>();
 
         public T GetComponentInChildren<T>(bool includeInactive = false) => gameObject.GetComponentInChildren<T>(includeInactive);
 

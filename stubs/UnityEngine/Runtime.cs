@@ -89,7 +89,6 @@ namespace UnityEngine
 
         public static void SetString(string key, string value) => Set(key, value);
 
-        public static bool HasKey(string key) => Values.ContainsKey(key);
     }
 
     public enum LogType

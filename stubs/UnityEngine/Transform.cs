@@ -153,7 +153,6 @@ namespace UnityEngine
             return new Vector3(unrotated.x / _localScale.x, unrotated.y / _localScale.y, unrotated.z / _localScale.z);
         }
 
-        public Vector3 TransformDirection(Vector3 direction) => rotation * direction;
     }
 
     public class RectTransform : Transform

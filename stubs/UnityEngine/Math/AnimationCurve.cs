@@ -46,8 +46,6 @@ namespace UnityEngine
             }
         }
 
-        public int length => m_Keys.Length;
-
         public float Evaluate(float time)
         {
             Keyframe[] k = m_Keys;
@@ -74,26 +72,6 @@ namespace UnityEngine
 
         // Adds a key with smooth tangents (the slope between its neighbours, flat at the ends);
         // returns its index, or -1 when a key already sits at that time.
-        public int AddKey(float time, float value)
-        {
-            foreach (Keyframe key in m_Keys)
-                if (key.time == time) return -1;
-            int index = 0;
-            while (index < m_Keys.Length && m_Keys[index].time < time) index++;
-            float tangent = 0f;
-            if (index > 0 && index < m_Keys.Length)
-            {
-                Keyframe prev = m_Keys[index - 1], next = m_Keys[index];
-                tangent = (next.value - prev.value) / (next.time - prev.time);
-            }
-            Keyframe[] k = new Keyframe[m_Keys.Length + 1];
-            Array.Copy(m_Keys, 0, k, 0, index);
-            k[index] = new Keyframe(time, value, tangent, tangent);
-            Array.Copy(m_Keys, index, k, index + 1, m_Keys.Length - index);
-            m_Keys = k;
-            return index;
-        }
-
         public static AnimationCurve EaseInOut(float timeStart, float valueStart, float timeEnd, float valueEnd) =>
             new AnimationCurve(new Keyframe(timeStart, valueStart, 0f, 0f), new Keyframe(timeEnd, valueEnd, 0f, 0f));
 

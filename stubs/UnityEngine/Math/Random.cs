@@ -29,6 +29,5 @@ namespace UnityEngine
             }
         }
 
-        public static Vector3 insideUnitSphere => onUnitSphere * (float)Math.Cbrt(value);
     }
 }

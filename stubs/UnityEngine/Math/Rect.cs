@@ -6,37 +6,18 @@ namespace UnityEngine
     [Serializable]
     public struct Rect
     {
-        private float m_X;
-        private float m_Y;
-        private float m_Width;
-        private float m_Height;
-
-        public Rect(float x, float y, float width, float height) { m_X = x; m_Y = y; m_Width = width; m_Height = height; }
-
-        public float x { get => m_X; set => m_X = value; }
-        public float y { get => m_Y; set => m_Y = value; }
-        public float width { get => m_Width; set => m_Width = value; }
-        public float height { get => m_Height; set => m_Height = value; }
-
-        public float xMin { get => m_X; set { float xmax = xMax; m_X = value; m_Width = xmax - m_X; } }
-        public float yMin { get => m_Y; set { float ymax = yMax; m_Y = value; m_Height = ymax - m_Y; } }
-        public float xMax { get => m_X + m_Width; set => m_Width = value - m_X; }
-        public float yMax { get => m_Y + m_Height; set => m_Height = value - m_Y; }
-
-        public Vector2 center
+        public Rect(float x, float y, float width, float height)
         {
-            get => new Vector2(m_X + m_Width / 2f, m_Y + m_Height / 2f);
-            set { m_X = value.x - m_Width / 2f; m_Y = value.y - m_Height / 2f; }
+            this.x = x;
+            this.y = y;
+            this.width = width;
+            this.height = height;
         }
-        public Vector2 size
-        {
-            get => new Vector2(m_Width, m_Height);
-            set { m_Width = value.x; m_Height = value.y; }
-        }
-        public Vector2 position
-        {
-            get => new Vector2(m_X, m_Y);
-            set { m_X = value.x; m_Y = value.y; }
-        }
+
+        public float x { get; set; }
+        public float y { get; set; }
+        public float width { get; set; }
+        public float height { get; set; }
+        public float yMin => y;
     }
 }

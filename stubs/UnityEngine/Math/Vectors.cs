@@ -13,10 +13,7 @@ namespace UnityEngine
         public Vector2(float x, float y) { this.x = x; this.y = y; }
 
         public static Vector2 zero => new Vector2(0f, 0f);
-        public static Vector2 one => new Vector2(1f, 1f);
         public static Vector2 right => new Vector2(1f, 0f);
-        public static Vector2 up => new Vector2(0f, 1f);
-
         public float sqrMagnitude => x * x + y * y;
         public float magnitude => (float)Math.Sqrt(x * x + y * y);
         public Vector2 normalized
@@ -29,13 +26,6 @@ namespace UnityEngine
         }
 
         public static float Dot(Vector2 a, Vector2 b) => a.x * b.x + a.y * b.y;
-        public static Vector2 Lerp(Vector2 a, Vector2 b, float t)
-        {
-            t = Mathf.Clamp01(t);
-            return new Vector2(a.x + (b.x - a.x) * t, a.y + (b.y - a.y) * t);
-        }
-        public static float Distance(Vector2 a, Vector2 b) => (a - b).magnitude;
-
         public static Vector2 operator +(Vector2 a, Vector2 b) => new Vector2(a.x + b.x, a.y + b.y);
         public static Vector2 operator -(Vector2 a, Vector2 b) => new Vector2(a.x - b.x, a.y - b.y);
         public static Vector2 operator -(Vector2 a) => new Vector2(-a.x, -a.y);
@@ -67,10 +57,7 @@ namespace UnityEngine
         public static Vector3 up => new Vector3(0f, 1f, 0f);
         public static Vector3 down => new Vector3(0f, -1f, 0f);
         public static Vector3 forward => new Vector3(0f, 0f, 1f);
-        public static Vector3 back => new Vector3(0f, 0f, -1f);
         public static Vector3 right => new Vector3(1f, 0f, 0f);
-        public static Vector3 left => new Vector3(-1f, 0f, 0f);
-
         public float this[int index]
         {
             get
@@ -105,8 +92,6 @@ namespace UnityEngine
                 return m > 1e-5f ? new Vector3(x / m, y / m, z / m) : zero;
             }
         }
-        public void Normalize() { this = normalized; }
-
         public static float Dot(Vector3 a, Vector3 b) => a.x * b.x + a.y * b.y + a.z * b.z;
         public static Vector3 Cross(Vector3 a, Vector3 b) =>
             new Vector3(a.y * b.z - a.z * b.y, a.z * b.x - a.x * b.z, a.x * b.y - a.y * b.x);
@@ -129,63 +114,21 @@ namespace UnityEngine
             return vector;
         }
 
-        public static Vector3 MoveTowards(Vector3 current, Vector3 target, float maxDistanceDelta)
-        {
-            Vector3 to = target - current;
-            float dist = to.magnitude;
-            if (dist <= maxDistanceDelta || dist == 0f) return target;
-            return current + to / dist * maxDistanceDelta;
-        }
-
         public static Vector3 RotateTowards(Vector3 current, Vector3 target, float maxRadiansDelta, float maxMagnitudeDelta)
         {
-            float curMag = current.magnitude;
-            float tarMag = target.magnitude;
-            if (curMag < 1e-5f || tarMag < 1e-5f)
-                return MoveTowards(current, target, maxMagnitudeDelta);
-
-            Vector3 from = current / curMag;
-            Vector3 to = target / tarMag;
-            float cos = Mathf.Clamp(Dot(from, to), -1f, 1f);
-            float angle = (float)Math.Acos(cos);
-            float step = Math.Min(angle, maxRadiansDelta);
-            if (step < -((float)Math.PI - angle)) step = -((float)Math.PI - angle);
-
-            Vector3 dir;
-            if (Math.Abs(step) < 1e-7f) dir = from;
-            else if (angle > 1e-6f && step >= angle) dir = to;
-            else
+            Vector3 from = current.normalized, to = target.normalized, dir = to;
+            float angle = (float)Math.Acos(Mathf.Clamp(Dot(from, to), -1f, 1f));
+            if (angle > maxRadiansDelta)
             {
                 Vector3 axis = Cross(from, to);
                 if (axis.sqrMagnitude < 1e-12f)
-                {
-                    // Parallel or opposite: any axis perpendicular to the direction.
                     axis = Cross(from, Math.Abs(from.y) < 0.99f ? up : right);
-                }
                 axis = axis.normalized;
-                // Rodrigues' rotation of 'from' about 'axis' by 'step'.
-                float c = (float)Math.Cos(step), s = (float)Math.Sin(step);
-                dir = from * c + Cross(axis, from) * s + axis * (Dot(axis, from) * (1f - c));
+                dir = from * (float)Math.Cos(maxRadiansDelta) + Cross(axis, from) * (float)Math.Sin(maxRadiansDelta);
             }
 
-            float mag = Mathf.MoveTowards(curMag, tarMag, maxMagnitudeDelta);
-            if (mag < 0f) mag = 0f;
-            return dir.normalized * mag;
-        }
-
-        public static Vector3 Project(Vector3 vector, Vector3 onNormal)
-        {
-            float sqr = Dot(onNormal, onNormal);
-            if (sqr < Mathf.Epsilon) return zero;
-            return onNormal * (Dot(vector, onNormal) / sqr);
-        }
-
-        public static float Angle(Vector3 from, Vector3 to)
-        {
-            float denom = (float)Math.Sqrt(from.sqrMagnitude * to.sqrMagnitude);
-            if (denom < 1e-15f) return 0f;
-            float d = Mathf.Clamp(Dot(from, to) / denom, -1f, 1f);
-            return (float)Math.Acos(d) * Mathf.Rad2Deg;
+            float magnitude = current.magnitude;
+            return dir * (magnitude + Mathf.Clamp(target.magnitude - magnitude, -maxMagnitudeDelta, maxMagnitudeDelta));
         }
 
         public static Vector3 operator +(Vector3 a, Vector3 b) => new Vector3(a.x + b.x, a.y + b.y, a.z + b.z);
