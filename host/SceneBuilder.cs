@@ -207,7 +207,7 @@ public static class SceneBuilder
         return image;
     }
 
-    private static Sprite Sprite(float width, float height) => new Sprite { rect = new Rect(0, 0, width, height) };
+    private static Sprite BlankSprite(float width, float height) => new Sprite { rect = new Rect(0, 0, width, height) };
 
     private static void BuildUi(Transform parent, AdManager adManager, BonusLevelCharactersController bonus)
     {
@@ -224,7 +224,7 @@ public static class SceneBuilder
         progressBar.progressBarBg = Image("ProgressBarBackground", progressBar.transform, 800, 40);
         progressBar.emptyBarParent = Node("EmptyBars", progressBar.transform, typeof(HorizontalLayoutGroup)).GetComponent<RectTransform>();
         progressBar.filledBarParent = Node("FilledBars", progressBar.transform, typeof(HorizontalLayoutGroup)).GetComponent<RectTransform>();
-        progressBar.progressBarPartSprite = Sprite(100, 40);
+        progressBar.progressBarPartSprite = BlankSprite(100, 40);
         progressBar.currentLevelText = Text("SeasonText", progressBar.transform);
         progressBar.nextLevelText = Text("NextSeasonText", progressBar.transform);
         progressBar.fillBarAnimationCurve = AnimationCurve.EaseInOut(0, 0, 1, 1);
@@ -276,7 +276,7 @@ public static class SceneBuilder
         gamePlay.nextLevelText = Text("NextLevelText", gamePlay.transform);
         gamePlay.levelBarImage = Image("LevelBar", gamePlay.transform, 600, 20);
         gamePlay.countDownImage = Image("CountDown", gamePlay.transform);
-        gamePlay.countDownSprites = Enumerable.Range(0, 4).Select(i => Sprite(200, 200)).ToList();
+        gamePlay.countDownSprites = Enumerable.Range(0, 4).Select(i => BlankSprite(200, 200)).ToList();
         gamePlay.holdToRunText = Text("HoldToRunText", gamePlay.transform, "Hold to run");
 
         var levelCompleted = Node("LevelCompletedUi", panels, typeof(LevelCompletedUi)).GetComponent<LevelCompletedUi>();
