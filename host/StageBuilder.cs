@@ -4,10 +4,12 @@ using Dreamteck.Splines;
 using ToolScripts;
 using UnityEngine;
 using static SceneBuilder;
+using Object = UnityEngine.Object;
 
 /// <summary>
-/// Builds the stage prefabs a scene would hold: one for each section type and obstacle, and the bonus
-/// stage. Each starts at its local origin facing forward.
+/// Builds the stage prefabs a scene would hold: one for each section type and obstacle, copies under
+/// the other ids of the built-in level table, and the bonus stage. Each starts at its local origin
+/// facing forward.
 /// </summary>
 public static class StageBuilder
 {
@@ -114,6 +116,14 @@ public static class StageBuilder
         var hidden = Stage(holder, 21, StageScript.StageDirection.Straight, stages, V(0, 0, 0), V(0, 0, 12));
         hidden.hiddenObstacles = new[] { V(-0.6f, 0.5f, 4), V(-0.2f, 0.5f, 6), V(0.2f, 0.5f, 8), V(0.6f, 0.5f, 10) }
             .Select((p, i) => Box("HiddenObstacle" + i, hidden.transform, p, V(0.3f, 1, 0.3f), "Obstacle").GetComponent<Renderer>()).ToList();
+
+        foreach (var (id, sourceId) in new[] { (22, 2), (23, 5), (24, 6), (25, 17), (26, 18), (29, 19), (30, 21), (31, 13), (32, 14), (33, 9) })
+        {
+            var copy = Object.Instantiate(stages.Single(stage => stage.stageId == sourceId), Vector3.zero, Quaternion.identity, holder);
+            copy.stageId = id;
+            stages.Add(copy);
+        }
+
         return stages;
     }
 
