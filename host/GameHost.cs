@@ -25,10 +25,8 @@ public class GameHost
     public GameHost(TextWriter output)
     {
         _output = output;
-        Root = SceneBuilder.Build();
+        SceneBuilder.Build();
     }
-
-    public GameObject Root { get; }
 
     public bool Do(string line)
     {
@@ -41,16 +39,10 @@ public class GameHost
                 Step(Seconds(parts));
                 break;
             case "hold":
-                Input.SetMouseButton(true);
-                Step(Seconds(parts));
-                Input.SetMouseButton(false);
-                Step(FrameTime);
+                Hold(Seconds(parts));
                 break;
             case "tap":
-                Input.SetMouseButton(true);
-                Step(FrameTime);
-                Input.SetMouseButton(false);
-                Step(FrameTime);
+                Hold(FrameTime);
                 break;
             case "press":
                 Press(parts.Length > 1 ? parts[1] : "");
@@ -95,6 +87,14 @@ public class GameHost
         }
     }
 
+    private void Hold(float seconds)
+    {
+        Input.SetMouseButton(true);
+        Step(seconds);
+        Input.SetMouseButton(false);
+        Step(FrameTime);
+    }
+
     private static float Seconds(string[] parts) =>
         parts.Length > 1 && float.TryParse(parts[1], NumberStyles.Float, CultureInfo.InvariantCulture, out var seconds) ? seconds : 0;
 
@@ -106,17 +106,19 @@ public class GameHost
         return found;
     }
 
-    private static bool Interactable(Component component)
+    private static bool UnderGroup(Component component, Func<CanvasGroup, bool> test)
     {
         for (var t = component.transform; t != null; t = t.parent)
         {
             var group = t.GetComponent<CanvasGroup>();
-            if (group != null && (!group.interactable || !group.blocksRaycasts))
-                return false;
+            if (group != null && test(group))
+                return true;
         }
 
-        return true;
+        return false;
     }
+
+    private static bool Interactable(Component component) => !UnderGroup(component, group => !group.interactable || !group.blocksRaycasts);
 
     private void Press(string name)
     {
@@ -156,22 +158,10 @@ public class GameHost
         return string.Join(" + ", shown);
     }
 
-    private static bool Faded(Component component)
-    {
-        for (var t = component.transform; t != null; t = t.parent)
-        {
-            var group = t.GetComponent<CanvasGroup>();
-            if (group != null && group.alpha <= 0)
-                return true;
-        }
-
-        return false;
-    }
-
     private static IEnumerable<(Component component, string text)> VisibleTexts() =>
         Object.FindObjectsOfType<TMP_Text>().Select(t => ((Component)t, t.text))
             .Concat(Object.FindObjectsOfType<TMP_InputField>().Select(f => ((Component)f, f.text)))
-            .Where(v => !Faded(v.Item1));
+            .Where(v => !UnderGroup(v.Item1, group => group.alpha <= 0));
 
     private void Report()
     {

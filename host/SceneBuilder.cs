@@ -24,7 +24,7 @@ public static class SceneBuilder
 {
     private static readonly float[] Lanes = { -0.2f, -0.6f, 0.2f, 0.6f };
 
-    public static GameObject Build()
+    public static void Build()
     {
         var root = new GameObject("Scene");
         root.SetActive(false);
@@ -68,7 +68,6 @@ public static class SceneBuilder
 
         root.SetActive(true);
         levelData.GenerateLevelData();
-        return root;
     }
 
     internal static GameObject Node(string name, Transform parent, params Type[] components)

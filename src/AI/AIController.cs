@@ -44,8 +44,8 @@ namespace AI
                     JumpToSwing();
                 }
             }
-            else if (Physics.Raycast(SelectedCharacter.InnerGameObject.transform.position + Vector3.up * 0.5f, transform.forward, out var hit, 1.5f) &&
-                     hit.collider.transform.CompareTag("Obstacle"))
+            else if (Physics.Raycast(SelectedCharacter.InnerGameObject.transform.position + Vector3.up * 0.5f, transform.forward,
+                         out var hit, 1.5f) && hit.collider.transform.CompareTag("Obstacle"))
             {
                 // The mistake is drawn once per obstacle, not once per frame.
                 if (hit.collider != _lastObstacle)

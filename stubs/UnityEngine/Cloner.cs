@@ -22,7 +22,7 @@ namespace UnityEngine
             foreach (var pair in map.ToList())
             {
                 if (pair.Key is Component source && !(source is Transform))
-                    CopyFields(source, pair.Value, source.GetType(), map);
+                    CopyFields(source, pair.Value, map);
             }
 
             var t = cloneRoot.transform;
@@ -56,8 +56,12 @@ namespace UnityEngine
             t.localPosition = source.transform.localPosition;
             t.localRotation = source.transform.localRotation;
             t.localScale = source.transform.localScale;
-            if (t is RectTransform rect)
-                CopyFields(source.transform, rect, typeof(RectTransform), map);
+            if (t is RectTransform rect && source.transform is RectTransform sourceRect)
+            {
+                rect.sizeDelta = sourceRect.sizeDelta;
+                rect.pivot = sourceRect.pivot;
+                rect.anchoredPosition3D = sourceRect.anchoredPosition3D;
+            }
             foreach (var component in source.components.Where(c => !(c is Transform) && !c.destroyed))
             {
                 var copy = (Component)Activator.CreateInstance(component.GetType(), true);
@@ -91,19 +95,11 @@ namespace UnityEngine
             }
         }
 
+        /// <summary>
+        /// The engine's serialization rule for script fields (public or [SerializeField], not readonly);
+        /// a stand-in component's own fields are all kept unless [NonSerialized].
+        /// </summary>
         private static IEnumerable<FieldInfo> SerializedFields(Type type)
-        {
-            for (var t = type; t != null && t.Assembly != StubsAssembly && t != typeof(object); t = t.BaseType)
-            {
-                foreach (var field in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-                {
-                    if (!field.IsNotSerialized && !field.IsInitOnly && (field.IsPublic || field.GetCustomAttribute<SerializeField>() != null))
-                        yield return field;
-                }
-            }
-        }
-
-        private static void CopyFields(object source, object target, Type type, Dictionary<object, object> map)
         {
             for (var t = type; t != null && t != typeof(object) && t != typeof(MonoBehaviour) && t != typeof(Behaviour) &&
                               t != typeof(Component) && t != typeof(Object); t = t.BaseType)
@@ -111,13 +107,18 @@ namespace UnityEngine
                 bool stubType = t.Assembly == StubsAssembly;
                 foreach (var field in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                 {
-                    if (field.IsNotSerialized || field.IsInitOnly && !stubType)
-                        continue;
-                    if (!stubType && !field.IsPublic && field.GetCustomAttribute<SerializeField>() == null)
-                        continue;
-                    if (TryCopy(field.GetValue(source), field.FieldType, map, out var value))
-                        field.SetValue(target, value);
+                    if (!field.IsNotSerialized && (stubType || !field.IsInitOnly && (field.IsPublic || field.GetCustomAttribute<SerializeField>() != null)))
+                        yield return field;
                 }
+            }
+        }
+
+        private static void CopyFields(object source, object target, Dictionary<object, object> map)
+        {
+            foreach (var field in SerializedFields(source.GetType()))
+            {
+                if (TryCopy(field.GetValue(source), field.FieldType, map, out var value))
+                    field.SetValue(target, value);
             }
         }
 
@@ -175,7 +176,7 @@ namespace UnityEngine
                 var instance = valueType.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, Type.EmptyTypes) != null
                     ? Activator.CreateInstance(valueType, true)
                     : RuntimeHelpers.GetUninitializedObject(valueType);
-                CopyFields(value, instance, valueType, map);
+                CopyFields(value, instance, map);
                 copy = instance;
                 return true;
             }

@@ -11,8 +11,6 @@ namespace UnityEngine
 {
     public static class EngineLoop
     {
-        public static readonly List<Exception> Exceptions = new List<Exception>();
-
         public static void Step(float deltaTime) => Engine.Step(deltaTime);
 
         public static void Reset() => Engine.Reset();
@@ -50,10 +48,9 @@ namespace UnityEngine
         private static readonly List<MonoBehaviour> Behaviours = new List<MonoBehaviour>();
         internal static readonly List<Coroutine> Coroutines = new List<Coroutine>();
         internal static readonly List<PendingInvoke> Invokes = new List<PendingInvoke>();
-        private static readonly List<(Object target, float at)> Destroys = new List<(Object, float)>();
+        private static readonly List<Object> Destroys = new List<Object>();
         private static MainThreadScheduler _scheduler = new MainThreadScheduler();
         private static float _fixedAccumulator;
-        internal static int Phase;
 
         internal static void Reset()
         {
@@ -65,7 +62,6 @@ namespace UnityEngine
             Coroutines.Clear();
             Invokes.Clear();
             Destroys.Clear();
-            EngineLoop.Exceptions.Clear();
             _scheduler = new MainThreadScheduler();
             _fixedAccumulator = 0;
             Time.Reset();
@@ -143,11 +139,7 @@ namespace UnityEngine
             }
         }
 
-        internal static void ReportException(Exception e)
-        {
-            EngineLoop.Exceptions.Add(e);
-            Console.WriteLine("Exception: " + e);
-        }
+        internal static void ReportException(Exception e) => Console.WriteLine("Exception: " + e);
 
         internal static void Awaken(MonoBehaviour behaviour)
         {
@@ -216,10 +208,10 @@ namespace UnityEngine
             }
         }
 
-        internal static void ScheduleDestroy(Object target, float delay)
+        internal static void ScheduleDestroy(Object target)
         {
-            if (target && !Destroys.Any(d => ReferenceEquals(d.target, target)))
-                Destroys.Add((target, Time.time + delay));
+            if (target && !Destroys.Contains(target))
+                Destroys.Add(target);
         }
 
         private static void DestroyNow(Object target)
@@ -271,8 +263,6 @@ namespace UnityEngine
             }
         }
 
-        private static List<MonoBehaviour> LiveBehaviours() => Behaviours.Where(b => !b.destroyed && b.isActiveAndEnabled).ToList();
-
         private static void Broadcast(string message)
         {
             foreach (var behaviour in Behaviours.Where(b => FindMessage(b.GetType(), message, 0) != null).ToList())
@@ -286,7 +276,7 @@ namespace UnityEngine
         {
             while (true)
             {
-                var pending = LiveBehaviours().Where(b => b.awoken && !b.started).ToList();
+                var pending = Behaviours.Where(b => b.awoken && !b.started && b.isActiveAndEnabled).ToList();
                 if (pending.Count == 0)
                     return;
                 foreach (var behaviour in pending)
@@ -312,7 +302,6 @@ namespace UnityEngine
         {
             Time.BeginFrame(deltaTime);
             Input.BeginFrame();
-            Phase++;
             _scheduler.RunQueued();
             RunStarts();
 
@@ -329,7 +318,6 @@ namespace UnityEngine
 
             Time.deltaTime = frameDelta;
 
-            Phase++;
             Broadcast("Update");
             foreach (var invoke in Invokes.Where(i => Time.time >= i.At).ToList())
             {
@@ -344,22 +332,20 @@ namespace UnityEngine
                     coroutine.Step();
             }
 
-            Phase++;
             Broadcast("LateUpdate");
 
-            Phase++;
-            int endOfFramePhase = Phase;
-            foreach (var coroutine in Coroutines.ToList())
+            foreach (var coroutine in Coroutines.Where(c => c.atEndOfFrame).ToList())
             {
-                if (!coroutine.done && coroutine.atEndOfFrame && coroutine.yieldPhase < endOfFramePhase)
+                if (!coroutine.done)
                     coroutine.Step();
             }
 
             Coroutines.RemoveAll(c => c.done);
-            foreach (var destroy in Destroys.Where(d => Time.time >= d.at).ToList())
+            while (Destroys.Count > 0)
             {
-                Destroys.Remove(destroy);
-                DestroyNow(destroy.target);
+                var target = Destroys[0];
+                Destroys.RemoveAt(0);
+                DestroyNow(target);
             }
         }
     }

@@ -69,82 +69,58 @@ namespace UnityEngine
 
     public sealed class Coroutine : YieldInstruction
     {
-        private readonly Stack<IEnumerator> _stack = new Stack<IEnumerator>();
+        private readonly IEnumerator _routine;
         internal readonly MonoBehaviour owner;
         internal bool done;
         internal bool atEndOfFrame;
-        internal int yieldFrame;
-        internal int yieldPhase;
+        private int _yieldFrame;
         private float _resumeAt;
         private Func<bool> _until;
-        private Coroutine _waitFor;
 
         internal Coroutine(MonoBehaviour owner, IEnumerator routine)
         {
             this.owner = owner;
-            _stack.Push(routine);
+            _routine = routine;
         }
 
-        internal bool ReadyInUpdate => !done && !atEndOfFrame && yieldFrame < Time.frameCount && Time.time >= _resumeAt &&
-                                       (_waitFor == null || _waitFor.done) && (_until == null || _until());
+        internal bool ReadyInUpdate => !done && !atEndOfFrame && _yieldFrame < Time.frameCount && Time.time >= _resumeAt &&
+                                       (_until == null || _until());
 
         internal void Step()
         {
             _resumeAt = 0;
             _until = null;
-            _waitFor = null;
             atEndOfFrame = false;
-            while (!done)
+            bool moved;
+            try
             {
-                var top = _stack.Peek();
-                bool moved;
-                try
-                {
-                    moved = top.MoveNext();
-                }
-                catch (Exception e)
-                {
-                    Stop();
-                    Engine.ReportException(e);
-                    return;
-                }
-
-                if (done)
-                    return;
-                if (!moved)
-                {
-                    _stack.Pop();
-                    if (_stack.Count == 0)
-                    {
-                        Stop();
-                        return;
-                    }
-
-                    continue;
-                }
-
-                yieldFrame = Time.frameCount;
-                yieldPhase = Engine.Phase;
-                switch (top.Current)
-                {
-                    case IEnumerator nested:
-                        _stack.Push(nested);
-                        continue;
-                    case WaitForSeconds wait:
-                        _resumeAt = Time.time + wait.seconds;
-                        break;
-                    case WaitForEndOfFrame _:
-                        atEndOfFrame = true;
-                        break;
-                    case WaitUntil until:
-                        _until = until.predicate;
-                        break;
-                    case Coroutine other:
-                        _waitFor = other;
-                        break;
-                }
-
+                moved = _routine.MoveNext();
+            }
+            catch (Exception e)
+            {
+                Stop();
+                Engine.ReportException(e);
                 return;
+            }
+
+            if (!moved)
+            {
+                Stop();
+                return;
+            }
+
+            _yieldFrame = Time.frameCount;
+            switch (_routine.Current)
+            {
+                case WaitForSeconds wait:
+                    _resumeAt = Time.time + wait.seconds;
+                    break;
+                case WaitForEndOfFrame _:
+                    atEndOfFrame = true;
+                    break;
+                case WaitUntil until:
+                    _until = until.predicate;
+                    break;
             }
         }
 

@@ -30,7 +30,7 @@ namespace UnityEngine
 
         public override string ToString() => name;
 
-        public static void Destroy(Object obj, float t = 0f) => Engine.ScheduleDestroy(obj, t);
+        public static void Destroy(Object obj) => Engine.ScheduleDestroy(obj);
 
         public static void DontDestroyOnLoad(Object target)
         {

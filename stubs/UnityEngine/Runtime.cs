@@ -55,7 +55,7 @@ namespace UnityEngine
             }
         }
 
-        public static void Save()
+        private static void Save()
         {
             if (_file == null)
                 return;

@@ -9,9 +9,6 @@ namespace UnityEngine
     {
         internal readonly List<Transform> children = new List<Transform>();
         private Transform _parent;
-        private Vector3 _localPosition;
-        private Quaternion _localRotation = Quaternion.identity;
-        private Vector3 _localScale = Vector3.one;
         private Vector3 _eulerHint;
         private Quaternion _eulerHintRotation;
 
@@ -35,15 +32,13 @@ namespace UnityEngine
             var position = this.position;
             var rotation = this.rotation;
             var scale = lossyScale;
-            _parent?.children.Remove(this);
-            _parent = newParent;
-            _parent?.children.Add(this);
+            SetParentWithoutNotify(newParent);
             if (worldPositionStays)
             {
                 this.position = position;
                 this.rotation = rotation;
                 var parentScale = _parent == null ? Vector3.one : _parent.lossyScale;
-                _localScale = new Vector3(scale.x / parentScale.x, scale.y / parentScale.y, scale.z / parentScale.z);
+                localScale = new Vector3(scale.x / parentScale.x, scale.y / parentScale.y, scale.z / parentScale.z);
             }
 
             Engine.HierarchyActivityChanged(gameObject, wasActive);
@@ -51,9 +46,9 @@ namespace UnityEngine
 
         internal void CopyFrom(Transform other)
         {
-            _localPosition = other._localPosition;
-            _localRotation = other._localRotation;
-            _localScale = other._localScale;
+            localPosition = other.localPosition;
+            localRotation = other.localRotation;
+            localScale = other.localScale;
             _parent = other._parent;
             if (_parent != null)
                 _parent.children[_parent.children.IndexOf(other)] = this;
@@ -71,43 +66,31 @@ namespace UnityEngine
             newParent?.children.Add(this);
         }
 
-        public Vector3 localPosition
-        {
-            get => _localPosition;
-            set => _localPosition = value;
-        }
+        public Vector3 localPosition { get; set; }
 
-        public Quaternion localRotation
-        {
-            get => _localRotation;
-            set => _localRotation = value;
-        }
+        public Quaternion localRotation { get; set; } = Quaternion.identity;
 
-        public Vector3 localScale
-        {
-            get => _localScale;
-            set => _localScale = value;
-        }
+        public Vector3 localScale { get; set; } = Vector3.one;
 
         public Vector3 position
         {
-            get => _parent == null ? _localPosition : _parent.TransformPoint(_localPosition);
-            set => _localPosition = _parent == null ? value : _parent.InverseTransformPoint(value);
+            get => _parent == null ? localPosition : _parent.TransformPoint(localPosition);
+            set => localPosition = _parent == null ? value : _parent.InverseTransformPoint(value);
         }
 
         public Quaternion rotation
         {
-            get => _parent == null ? _localRotation : _parent.rotation * _localRotation;
-            set => _localRotation = _parent == null ? value : Quaternion.Inverse(_parent.rotation) * value;
+            get => _parent == null ? localRotation : _parent.rotation * localRotation;
+            set => localRotation = _parent == null ? value : Quaternion.Inverse(_parent.rotation) * value;
         }
 
         public Vector3 localEulerAngles
         {
-            get => _localRotation == _eulerHintRotation ? _eulerHint : _localRotation.eulerAngles;
+            get => localRotation == _eulerHintRotation ? _eulerHint : localRotation.eulerAngles;
             set
             {
-                _localRotation = Quaternion.Euler(value);
-                _eulerHintRotation = _localRotation;
+                localRotation = Quaternion.Euler(value);
+                _eulerHintRotation = localRotation;
                 _eulerHint = new Vector3(Mathf.Repeat(value.x, 360), Mathf.Repeat(value.y, 360), Mathf.Repeat(value.z, 360));
             }
         }
@@ -124,7 +107,7 @@ namespace UnityEngine
             }
         }
 
-        public Vector3 lossyScale => _parent == null ? _localScale : Vector3.Scale(_parent.lossyScale, _localScale);
+        public Vector3 lossyScale => _parent == null ? localScale : Vector3.Scale(_parent.lossyScale, localScale);
 
         public Vector3 forward
         {
@@ -142,17 +125,16 @@ namespace UnityEngine
 
         public Vector3 TransformPoint(Vector3 point)
         {
-            var local = _localPosition + _localRotation * Vector3.Scale(_localScale, point);
+            var local = localPosition + localRotation * Vector3.Scale(localScale, point);
             return _parent == null ? local : _parent.TransformPoint(local);
         }
 
         public Vector3 InverseTransformPoint(Vector3 point)
         {
             var inParent = _parent == null ? point : _parent.InverseTransformPoint(point);
-            var unrotated = Quaternion.Inverse(_localRotation) * (inParent - _localPosition);
-            return new Vector3(unrotated.x / _localScale.x, unrotated.y / _localScale.y, unrotated.z / _localScale.z);
+            var unrotated = Quaternion.Inverse(localRotation) * (inParent - localPosition);
+            return new Vector3(unrotated.x / localScale.x, unrotated.y / localScale.y, unrotated.z / localScale.z);
         }
-
     }
 
     public class RectTransform : Transform
