@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using GameUI;
 using TMPro;
 using UnityEngine;
@@ -67,6 +68,9 @@ public class GameHost
                 break;
             case "show":
                 Show();
+                break;
+            case "menu":
+                RunMenuItem(parts.Length > 1 ? parts[1] : "", parts.Length > 2 ? parts[2] : "");
                 break;
             case "quit":
                 return false;
@@ -142,6 +146,34 @@ public class GameHost
         {
             foreach (var entry in ((EventTrigger)target).triggers.Where(e => e.eventID == EventTriggerType.PointerDown).ToList())
                 entry.callback.Invoke(new BaseEventData());
+        }
+    }
+
+    /// <summary>
+    /// Runs the editor's context-menu item on an object of the scene, with the console showing what
+    /// it prints, as it does outside play.
+    /// </summary>
+    private void RunMenuItem(string objectName, string item)
+    {
+        var (behaviour, method) = Object.FindObjectsOfType<MonoBehaviour>().Where(b => b.name == objectName)
+            .SelectMany(b => b.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)
+                .Where(m => m.GetCustomAttribute<ContextMenu>()?.menuItem == item).Select(m => (b, m)))
+            .FirstOrDefault();
+        if (method == null)
+        {
+            _output.WriteLine($"no menu item {item} on {objectName}");
+            return;
+        }
+
+        var filter = Debug.unityLogger.filterLogType;
+        Debug.unityLogger.filterLogType = LogType.Log;
+        try
+        {
+            method.Invoke(behaviour, null);
+        }
+        finally
+        {
+            Debug.unityLogger.filterLogType = filter;
         }
     }
 

@@ -114,8 +114,15 @@ public static class StageBuilder
         cannon.crackSprites = new List<SpriteRenderer> { Node("Crack", cannonStage.transform, typeof(SpriteRenderer)).GetComponent<SpriteRenderer>() };
 
         var hidden = Stage(holder, 21, StageScript.StageDirection.Straight, stages, V(0, 0, 0), V(0, 0, 12));
-        hidden.hiddenObstacles = new[] { V(-0.6f, 0.5f, 4), V(-0.2f, 0.5f, 6), V(0.2f, 0.5f, 8), V(0.6f, 0.5f, 10) }
-            .Select((p, i) => Box("HiddenObstacle" + i, hidden.transform, p, V(0.3f, 1, 0.3f), "Obstacle").GetComponent<Renderer>()).ToList();
+        hidden.hiddenObstacles = new[] { V(-0.6f, 0.5f, 4), V(-0.2f, 0.5f, 6), V(0.2f, 0.5f, 8), V(0.6f, 0.5f, 10) }.Select((p, i) =>
+        {
+            var obstacle = Box("HiddenObstacle" + i, hidden.transform, p, V(0.3f, 1, 0.3f), "Obstacle");
+            Animate(obstacle, LoopType.PingPong, 0.3f, true, new AnimationData
+            {
+                transform = obstacle.transform, animationType = AnimationType.Move, startValue = V(-2, p.y, p.z), destValue = V(2, p.y, p.z)
+            });
+            return obstacle.GetComponent<Renderer>();
+        }).ToList();
 
         foreach (var (id, sourceId) in new[] { (22, 2), (23, 5), (24, 6), (25, 17), (26, 18), (29, 19), (30, 21), (31, 13), (32, 14), (33, 9) })
         {

@@ -238,14 +238,15 @@ public class JobTests
     }
 
     [Fact]
-    public void PositionFinderFillsSlotsAndPlayersFromTheCrowd()
+    public void PositionFinderFillsSlotsAndPlayersFromTheCrowdThroughTheEditorMenu()
     {
-        Start();
+        var host = Start();
         var finder = PositionFinder.instance;
         var crowd = Object.FindObjectOfType<BonusLevelCharactersController>().allActors;
         finder.transform.position = new Vector3(5, 0, 5);
-        finder.FillPoints();
-        finder.FillPlayers();
+        host.Do("menu PositionFinder Fill Points");
+        host.Do("menu PositionFinder Fill Players");
+        Assert.Equal(LogType.Warning, Debug.unityLogger.filterLogType);
 
         var points = (List<ActorPoint>)typeof(PositionFinder).GetField("points", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(finder);
         Assert.Equal(crowd.Select(a => a.transform.position - finder.transform.position), points.Select(p => p.position));

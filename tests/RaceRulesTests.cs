@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.Linq;
 using AI;
@@ -68,16 +69,28 @@ public class RaceRulesTests
     [Fact]
     public void AnAiWaitsForAnObstacleUnlessItMakesAMistake()
     {
+        // How often the AI stood still for a few frames while running, until the condition holds.
+        int Waits(GameHost host, Func<bool> condition)
+        {
+            var (waits, still, last) = (0, 0, -1f);
+            Assert.True(host.Until(() =>
+            {
+                var distance = Actor(1).CurrentDistanceInStage;
+                still = Actor(1).IsActive && !Actor(1).IsLevelCompleted && distance > 0 && distance == last ? still + 1 : 0;
+                last = distance;
+                waits += still == 3 ? 1 : 0;
+                return condition();
+            }, 60));
+            return waits;
+        }
+
         var host = Start(Levels(", \"DefaultAiMistakeRate\": 0, \"MinAiMistakeRate\": 0", "301.21"));
         host.StartRace();
-        host.Step(5);
-        Assert.True(Actor(1).IsActive);
-        Assert.InRange(Actor(1).CurrentDistanceInStage, 2.2f, 2.4f);
+        Assert.True(Waits(host, () => GamePlayManager.Instance.GetFinishedPlayers().Count == 3) > 0);
 
         host = Start(Levels(", \"DefaultAiMistakeRate\": 1, \"MinAiMistakeRate\": 1", "301.21"));
         host.StartRace();
-        Assert.True(host.Until(() => !Actor(1).IsActive, 3));
-        Assert.InRange(Actor(1).CurrentDistanceInStage, 3.5f, 3.7f);
+        Assert.Equal(0, Waits(host, () => !Actor(1).IsActive || Actor(1).IsLevelCompleted));
     }
 
     [Fact]

@@ -149,7 +149,10 @@ namespace UnityEngine
     {
         public ContextMenu(string itemName)
         {
+            menuItem = itemName;
         }
+
+        public string menuItem { get; }
     }
 
     [AttributeUsage(AttributeTargets.Class)]
