@@ -114,12 +114,12 @@ public static class StageBuilder
         cannon.crackSprites = new List<SpriteRenderer> { Node("Crack", cannonStage.transform, typeof(SpriteRenderer)).GetComponent<SpriteRenderer>() };
 
         var hidden = Stage(holder, 21, StageScript.StageDirection.Straight, stages, V(0, 0, 0), V(0, 0, 12));
-        hidden.hiddenObstacles = new[] { V(-0.6f, 0.5f, 4), V(-0.2f, 0.5f, 6), V(0.2f, 0.5f, 8), V(0.6f, 0.5f, 10) }.Select((p, i) =>
+        hidden.hiddenObstacles = new[] { 4f, 6f, 8f, 10f }.Select((z, i) =>
         {
-            var obstacle = Box("HiddenObstacle" + i, hidden.transform, p, V(0.3f, 1, 0.3f), "Obstacle");
+            var obstacle = Box("HiddenObstacle" + i, hidden.transform, V(-2, 0.5f, z), V(0.3f, 1, 0.3f), "Obstacle");
             Animate(obstacle, LoopType.PingPong, 0.3f, true, new AnimationData
             {
-                transform = obstacle.transform, animationType = AnimationType.Move, startValue = V(-2, p.y, p.z), destValue = V(2, p.y, p.z)
+                transform = obstacle.transform, animationType = AnimationType.Move, startValue = V(-2, 0.5f, z), destValue = V(2, 0.5f, z)
             });
             return obstacle.GetComponent<Renderer>();
         }).ToList();

@@ -242,9 +242,9 @@ public class ToolRulesTests
     [Fact]
     public void SpawnRopeReplacesTheChainOfJointedSegments()
     {
-        Start(Levels("", "301.13"));
+        var host = Start(Levels("", "301.13"));
         var rope = LevelManager.Instance.GetStage(0).GetComponentInChildren<RopeSpawn>();
-        typeof(RopeSpawn).GetMethod("Spawn", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(rope, null);
+        host.Do("menu Rope Spawn Rope");
         var rigids = (List<Rigidbody>)typeof(RopeSpawn).GetField("rigids", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(rope);
         Assert.Equal(6, rigids.Count);
         Assert.True(rigids[0].isKinematic && !rigids[5].isKinematic);
