@@ -182,9 +182,11 @@ public class AdManager : MonoBehaviour
 
     void SdkInitialized()
     {
-        // Consent is granted before reading consent values, so the cached values reflect the
-        // granted state.
-        MoPubAndroid.PartnerApi.GrantConsent();
+        // Consent is granted only where GDPR is known not to apply; elsewhere the user's own
+        // consent status stays. It is granted before reading consent values, so the cached values
+        // reflect it.
+        if (MoPubAndroid.IsGdprApplicable == false)
+            MoPubAndroid.PartnerApi.GrantConsent();
         UpdateConsentValues();
         RequestRewarded();
         RequestInterstitial();

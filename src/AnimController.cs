@@ -264,10 +264,11 @@ public class AnimController : MonoBehaviour
 
     /// <summary>
     /// Puts the character straight into the given state with no end or start transition, and marks
-    /// it ready at once.
+    /// it ready at once. Like ResetAnim, it first stops a pending ChangeAnim or DisableRigids.
     /// </summary>
     public void ReSpawnPlayer(MoveType moveType)
     {
+        StopAllCoroutines();
         DisableRagdoll();
         ResetRigid();
         currentAnim = anims.Find(a => a.moveType == moveType);

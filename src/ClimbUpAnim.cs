@@ -63,7 +63,7 @@ public class ClimbUpAnim : AnimationBase
     IEnumerator NextPosition(Vector3 nextPosition) {
         float timer = 0.2f;
         while (timer > 0) {
-            transform.parent.position = Vector3.Lerp(transform.position, nextPosition, Time.deltaTime * 5f);
+            transform.parent.position = Vector3.Lerp(transform.parent.position, nextPosition, Time.deltaTime * 5f);
             timer -= Time.deltaTime;
             yield return new WaitForEndOfFrame();
         }

@@ -205,9 +205,9 @@ public class FirebaseController : MonoBehaviour
         // repeated calls can end in the Throttled failure handled below.
         Task fetchTask = Firebase.RemoteConfig.FirebaseRemoteConfig.FetchAsync(
             TimeSpan.Zero);
-        // The continuation may run off Unity's main thread, so FetchComplete and the SetValues it
-        // calls can run there.
-        return fetchTask.ContinueWith(FetchComplete);
+        // The continuation is posted to Unity's main thread, so FetchComplete and the SetValues it
+        // calls never run beside game code.
+        return fetchTask.ContinueWith(FetchComplete, TaskScheduler.FromCurrentSynchronizationContext());
     }
 
     void FetchComplete(Task fetchTask)
@@ -237,10 +237,9 @@ public class FirebaseController : MonoBehaviour
                 Firebase.RemoteConfig.FirebaseRemoteConfig.ActivateFetched();
                 Debug.Log(String.Format("Remote data loaded and ready (last fetch time {0}).",
                     info.FetchTime));
-                // Set before DisplayData, so a reader can see true while the statics still hold
-                // older values.
-                ValueTaken = true;
+                // Set after DisplayData, so a reader that sees true also sees the fetched values.
                 DisplayData();
+                ValueTaken = true;
                 break;
             case Firebase.RemoteConfig.LastFetchStatus.Failure:
                 switch (info.LastFetchFailureReason)

@@ -21,7 +21,7 @@ public class RopeSpawn : MonoBehaviour
 	[ContextMenu("Spawn Rope")]
 	void Spawn() {
         foreach (Rigidbody r in rigids) {
-            Destroy(r);
+            Destroy(r.gameObject);
         }
 
         rigids.Clear();

@@ -216,6 +216,12 @@ public class JobTests
         Assert.True(AdManager.instance.isRewardedReady());
         AdManager.instance.NoAdsBuy();
         Assert.False(MoPubAndroid.BannerShown);
+
+        NewSession();
+        MoPubAndroid.IsGdprApplicable = true;
+        new GameHost(System.IO.TextWriter.Null).Step(3.5f);
+        Assert.True(AdManager.instance.isRewardedReady());
+        Assert.False(MoPubAndroid.CanCollectPersonalInfo);
     }
 
     [Fact]

@@ -59,12 +59,20 @@ public class ToolRulesTests
     }
 
     [Fact]
-    public void AnIncrementalLoopContinuesFromItsLastEndBelow360()
+    public void ALoopHoldsItsEndAndAnIncrementalOneContinuesFromItWrappingOnlyAngles()
     {
         var host = Start();
         var data = new AnimationData { animationType = AnimationType.Rotate, destValue = new Vector3(0, 90, 0), incremental = true };
         var script = Animate(LoopType.Loop, data);
-        host.Step(3.55f);
+        var plain = Animate(LoopType.Loop, new AnimationData { destValue = Vector3.right, delayOnFinish = 0.3f }).transform;
+        var moved = Animate(LoopType.Loop, new AnimationData { destValue = new Vector3(200, 0, 0), incremental = true, delayOnFinish = 0.3f }).transform;
+        var plainXs = new List<float>();
+        var movedXs = new List<float>();
+        host.Until(() => { plainXs.Add(plain.localPosition.x); movedXs.Add(moved.localPosition.x); return false; }, 1.15f);
+        host.Until(() => { movedXs.Add(moved.localPosition.x); return false; }, 2.4f);
+        Assert.Equal(plainXs.OrderBy(x => x), plainXs);
+        Assert.Equal(movedXs.OrderBy(x => x), movedXs);
+        Assert.True(movedXs.Last() > 400);
         Assert.Equal((270, 360), (data.startValue.y, data.destValue.y));
         Assert.InRange(script.transform.localEulerAngles.y, 295, 320);
         host.Step(1);
@@ -133,6 +141,14 @@ public class ToolRulesTests
         host.Step(0.1f);
         shake.StopShaking();
         Assert.Equal(Vector3.one, shake.transform.localPosition);
+
+        shake.transform.localPosition = Vector3.zero;
+        Time.timeScale = 0;
+        done = false;
+        shake.ShakeTrigger(0.3f, 0.1f, () => done = true);
+        host.Step(0.4f);
+        Assert.True(done);
+        Assert.Equal(Vector3.zero, shake.transform.localPosition);
     }
 
     [Fact]

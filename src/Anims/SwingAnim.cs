@@ -244,9 +244,10 @@ namespace Anims
 
         private void Ground()
         {
-            // Ground contacts more than 0.5 below takeoff height are ignored. With takeoff at y =
-            // 2, contact at 1.5 or higher lands, and falling below 1.25 fails.
-            if (transform.position.y < _safePosition - 0.5f)
+            // Ground contacts more than 0.5 below takeoff height, or after the actor failed, are
+            // ignored. With takeoff at y = 2, contact at 1.5 or higher lands, and falling below
+            // 1.25 fails.
+            if (transform.position.y < _safePosition - 0.5f || !control.IsActive)
                 return;
             swingState = SwingState.Grounded;
             ApplyRootMotion = false;

@@ -255,6 +255,21 @@ namespace ToolScripts
                 
                 _currentDelayTime = 0;
                 _animState = AnimState.Started;
+                if (_baseScript.loopType != LoopType.PingPong)
+                {
+                    // A loop restarts from 0 only once its end value has been shown and held.
+                    _animTime = 0;
+                    if (incremental)
+                    {
+                        // Continues from the last end. Angles wrap each axis below 360; positions
+                        // and scales do not. For example, 260 to 350 with a span of 90 runs next
+                        // 350 to 440, then 80 to 170. C# % keeps the sign of negative values.
+                        startValue = animationType == AnimationType.Rotate
+                            ? new Vector3(destValue.x % 360, destValue.y % 360, destValue.z % 360)
+                            : destValue;
+                        destValue = startValue + _animDistance;
+                    }
+                }
             }
             else
             {
@@ -296,16 +311,7 @@ namespace ToolScripts
                     break;
                 default:
                     // Restarts from 0 after holding the end value for delayOnFinish.
-                    _animTime = 0;
                     _animState = AnimState.Finished;
-                    if (incremental)
-                    {
-                        // Continues from the last end, wrapping each axis below 360. For example,
-                        // 260 to 350 with a span of 90 runs next 350 to 440, then 80 to 170. C# %
-                        // keeps the sign of negative values.
-                        startValue = new Vector3(destValue.x % 360, destValue.y % 360, destValue.z % 360);
-                        destValue = startValue + _animDistance;
-                    }
                     break;
             }
         }

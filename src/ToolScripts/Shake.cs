@@ -57,6 +57,7 @@ namespace ToolScripts
             _intensity = 0;
             // Stopping here does not invoke the completion callback.
             StopAllCoroutines();
+            _activeShakeCoroutine = null;
             transform.localPosition = _defaultPosition;
         }
 
@@ -75,7 +76,7 @@ namespace ToolScripts
                 do
                 {
                     yield return null;
-                    currentMovementTime += Time.deltaTime;
+                    currentMovementTime += Time.unscaledDeltaTime;
                     transform.localPosition = Vector3.Lerp(currentPosition, destPosition, currentMovementTime / singleMovementTime);
                 } while (singleMovementTime > currentMovementTime);
 

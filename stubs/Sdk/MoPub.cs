@@ -125,7 +125,7 @@ public static class MoPubAndroid
 
     public static bool ShouldShowConsentDialog => false;
 
-    public static bool? IsGdprApplicable => false;
+    public static bool? IsGdprApplicable { get; set; } = false;
 
     public static bool BannerShown { get; private set; }
 
@@ -189,6 +189,7 @@ public static class MoPubAndroid
     internal static void Reset()
     {
         CurrentConsentStatus = MoPubBase.Consent.Status.Unknown;
+        IsGdprApplicable = false;
         BannerShown = false;
     }
 }

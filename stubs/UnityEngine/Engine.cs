@@ -1,11 +1,12 @@
 // Stand-in for the engine's player loop: object registry, lifecycle messages, coroutines, the frame
-// step and a main-thread task scheduler. EngineLoop is the stand-in's own entry point for the host
-// and the tests.
+// step and the main thread's synchronization context. EngineLoop is the stand-in's own entry point
+// for the host and the tests.
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
-using System.Threading.Tasks;
+using System.Collections.Concurrent;
+using System.Threading;
 
 namespace UnityEngine
 {
@@ -25,20 +26,16 @@ namespace UnityEngine
             public float At;
         }
 
-        private sealed class MainThreadScheduler : TaskScheduler
+        private sealed class MainThreadContext : SynchronizationContext
         {
-            private readonly Queue<Task> _queue = new Queue<Task>();
+            private readonly ConcurrentQueue<(SendOrPostCallback, object)> _queue = new ConcurrentQueue<(SendOrPostCallback, object)>();
 
-            protected override void QueueTask(Task task) => _queue.Enqueue(task);
-
-            protected override bool TryExecuteTaskInline(Task task, bool taskWasPreviouslyQueued) => TryExecuteTask(task);
-
-            protected override IEnumerable<Task> GetScheduledTasks() => _queue.ToArray();
+            public override void Post(SendOrPostCallback callback, object state) => _queue.Enqueue((callback, state));
 
             public void RunQueued()
             {
-                for (int count = _queue.Count; count > 0; count--)
-                    TryExecuteTask(_queue.Dequeue());
+                for (int count = _queue.Count; count > 0 && _queue.TryDequeue(out var posted); count--)
+                    posted.Item1(posted.Item2);
             }
         }
 
@@ -49,7 +46,7 @@ namespace UnityEngine
         internal static readonly List<Coroutine> Coroutines = new List<Coroutine>();
         internal static readonly List<PendingInvoke> Invokes = new List<PendingInvoke>();
         private static readonly List<Object> Destroys = new List<Object>();
-        private static MainThreadScheduler _scheduler = new MainThreadScheduler();
+        private static MainThreadContext _context = new MainThreadContext();
         private static float _fixedAccumulator;
 
         internal static void Reset()
@@ -62,7 +59,7 @@ namespace UnityEngine
             Coroutines.Clear();
             Invokes.Clear();
             Destroys.Clear();
-            _scheduler = new MainThreadScheduler();
+            _context = new MainThreadContext();
             _fixedAccumulator = 0;
             Time.Reset();
             Input.Reset();
@@ -292,17 +289,27 @@ namespace UnityEngine
 
         internal static void Step(float deltaTime)
         {
-            var frame = new Task(() => RunFrame(deltaTime));
-            frame.RunSynchronously(_scheduler);
-            if (frame.Exception != null)
-                ReportException(frame.Exception.InnerException);
+            var previous = SynchronizationContext.Current;
+            SynchronizationContext.SetSynchronizationContext(_context);
+            try
+            {
+                RunFrame(deltaTime);
+            }
+            catch (Exception e)
+            {
+                ReportException(e);
+            }
+            finally
+            {
+                SynchronizationContext.SetSynchronizationContext(previous);
+            }
         }
 
         private static void RunFrame(float deltaTime)
         {
             Time.BeginFrame(deltaTime);
             Input.BeginFrame();
-            _scheduler.RunQueued();
+            _context.RunQueued();
             RunStarts();
 
             _fixedAccumulator += Time.deltaTime;
