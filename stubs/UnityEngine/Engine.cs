@@ -2,10 +2,10 @@
 // step and the main thread's synchronization context. EngineLoop is the stand-in's own entry point
 // for the host and the tests.
 using System;
+using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
-using System.Collections.Concurrent;
 using System.Threading;
 
 namespace UnityEngine
