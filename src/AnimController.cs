@@ -169,7 +169,7 @@ public class AnimController : MonoBehaviour
         SetInnerState(false);
 
         ragdollStartPosition = transform.position;
-        pelvis.gameObject.gameObject.SetActive(true);
+        pelvis.gameObject.SetActive(true);
 
         ragdollUtility.EnableRagdoll();
 
@@ -187,7 +187,7 @@ public class AnimController : MonoBehaviour
         yield return new WaitForSeconds(4);
         if (LevelManager.Instance.CurrentLevel.levelType == LevelType.BonusLevel)
         {
-            pelvis.gameObject.gameObject.SetActive(false);
+            pelvis.gameObject.SetActive(false);
         }
     }
 
@@ -199,7 +199,7 @@ public class AnimController : MonoBehaviour
     private void DisableRagdoll()
     {
         GetComponent<CharacterBase>().ResetPlayer();
-        pelvis.gameObject.gameObject.SetActive(true);
+        pelvis.gameObject.SetActive(true);
 
         pelvis.transform.localPosition = pelvisLocalPosition;
         ragdollUtility.DisableRagdoll();
@@ -233,7 +233,7 @@ public class AnimController : MonoBehaviour
         }
 
         currentMoveType = MoveType.dance;
-        anim.SetFloat("DanceId", (float)danceId);
+        anim.SetFloat("DanceId", danceId);
         StartCoroutine(ChangeAnim(MoveType.dance));
     }
 

@@ -33,7 +33,7 @@ public class RopeSpawn : MonoBehaviour
 
 		for (int i = 0; i < ropeCount; i++)
 		{
-			Rigidbody spawnObject = Instantiate(ropePrefab) as Rigidbody;
+			Rigidbody spawnObject = Instantiate(ropePrefab);
 			spawnObject.transform.SetParent(transform);
 			spawnObject.transform.position = startPosition.position;
 			// Segments are stacked 2 × scale apart, which is the height of a Unity capsule or

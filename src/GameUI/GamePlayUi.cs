@@ -30,12 +30,12 @@ namespace GameUI
                 currentLevelText.text = $"{SeasonManager.CurrentSeason}";
                 nextLevelText.text = $"{SeasonManager.CurrentSeason + 1}";
                 // Progress is completed path over total length. For example, 30 of 120 fills 0.25.
-                levelBarImage.fillAmount = (PlayerController.Instance.CompletedPathLength) / LevelManager.Instance.TotalLevelLength;
+                levelBarImage.fillAmount = PlayerController.Instance.CompletedPathLength / LevelManager.Instance.TotalLevelLength;
             };
             
             GamePlayManager.Instance.onScoreChanged += score =>
             {
-                levelBarImage.fillAmount = ((PlayerController.Instance.CompletedPathLength)) / LevelManager.Instance.TotalLevelLength;
+                levelBarImage.fillAmount = PlayerController.Instance.CompletedPathLength / LevelManager.Instance.TotalLevelLength;
                 scoreText.text = $"{score}";
             };
         }
