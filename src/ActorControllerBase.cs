@@ -95,8 +95,7 @@ public class ActorControllerBase : MonoBehaviour
                 var localPosition = SelectedCharacter.InnerGameObject.transform.localPosition;
                 // Lerps from the current x each tick over 0.2 s, so the offset eases toward -0.08
                 // or the character's offset.
-                var defaultLocalPosX = Mathf.Lerp(localPosition.x, CurrentStage.actorMustWalkInMiddle ? -0.08f : SelectedCharacter.PositionOffset, currentTime/0.2f);
-                localPosition.x = defaultLocalPosX;
+                localPosition.x = Mathf.Lerp(localPosition.x, CurrentStage.actorMustWalkInMiddle ? -0.08f : SelectedCharacter.PositionOffset, currentTime/0.2f);
                 SelectedCharacter.InnerGameObject.transform.localPosition = localPosition;
             }, () =>
             {

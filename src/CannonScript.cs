@@ -87,8 +87,7 @@ public class CannonScript : MonoBehaviour
                 var crackSpritePosition = crackSprites[i].transform.position;
                 var ballCrackPosition = ballTransform.position;
                 ballCrackPosition.y = crackSpritePosition.y;
-                crackSpritePosition = ballCrackPosition;
-                crackSprites[i].transform.position = crackSpritePosition;
+                crackSprites[i].transform.position = ballCrackPosition;
                 _crackSpritesAnimSteps[i] = 0f;
             }
 
