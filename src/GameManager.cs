@@ -48,14 +48,14 @@ public class GameManager : MonoBehaviour
     {
         // The backing field is written in the setter but never read; the getter always reads from
         // PlayerPrefs.
-        get => PlayerPrefs.GetString("Nickname", "Player1");
+        get => PlayerPrefs.GetString(PlayerPrefKeys.Nickname, "Player1");
         set
         {
             // An empty name is saved as "Player1"; a null value throws at Equals.
             if (value.Equals(""))
                 value = "Player1";
             _nickname = value;
-            PlayerPrefs.SetString("Nickname", _nickname);
+            PlayerPrefs.SetString(PlayerPrefKeys.Nickname, _nickname);
         }
     }
 
@@ -197,7 +197,7 @@ public class GameManager : MonoBehaviour
 
         // The "-1" default gives the list a placeholder entry, so it is never empty when
         // AddLevelToCompletedLevels reads index 0.
-        var completedLevelStrings = PlayerPrefs.GetString("CompletedLevels", "-1").Split(',');
+        var completedLevelStrings = PlayerPrefs.GetString(PlayerPrefKeys.CompletedLevels, "-1").Split(',');
         foreach (var completedLevelString in completedLevelStrings)
         {
             if (int.TryParse(completedLevelString, out var result))
@@ -244,7 +244,7 @@ public class GameManager : MonoBehaviour
         OnGameInitialized?.Invoke();
         // Reading gold runs the setter, which saves the value and fires GoldCountChanged unless it
         // equals the current field value. New players start with 50 gold.
-        GoldCount = PlayerPrefs.GetInt("GoldCount", 50);
+        GoldCount = PlayerPrefs.GetInt(PlayerPrefKeys.GoldCount, 50);
         
 
         ThemeManager.Instance.ChangeTheme();
@@ -289,7 +289,7 @@ public class GameManager : MonoBehaviour
             if (value == _goldCount)
                 return;
             _goldCount = value;
-            PlayerPrefs.SetInt("GoldCount", _goldCount);
+            PlayerPrefs.SetInt(PlayerPrefKeys.GoldCount, _goldCount);
             GoldCountChanged?.Invoke(_goldCount);
         }
     }
@@ -323,7 +323,7 @@ public class GameManager : MonoBehaviour
             save += $",{_completedLevelIds[i]}";
         }
 
-        PlayerPrefs.SetString("CompletedLevels", save);
+        PlayerPrefs.SetString(PlayerPrefKeys.CompletedLevels, save);
     }
 
     /// <summary>
