@@ -56,15 +56,15 @@ public class PhysicsSimulation : MonoBehaviour
             movePoints.Add(movePoint);
 
             Physics.Simulate(Time.fixedDeltaTime);
-            float forceForward = 1;
+            float gravityMultiplier = 1;
             if (!isStarted)
             {
                 // Before the body first touches the ramp, gravity is doubled while airborne so it
                 // drops onto the ramp sooner.
-                forceForward = (rampState == PointState.onAir) ? 2 : 1;
+                gravityMultiplier = (rampState == PointState.onAir) ? 2 : 1;
             }
 
-            testPlayer.AddForce(Vector3.down * gravity * forceForward);
+            testPlayer.AddForce(Vector3.down * gravity * gravityMultiplier);
 
             if (rampState == PointState.finished)
             {

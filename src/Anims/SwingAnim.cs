@@ -115,7 +115,7 @@ namespace Anims
             SetColliders(true);
             StartCoroutine(ChangeAnim());
             StartCoroutine(WaitStart());
-            StartCoroutine(Test());
+            StartCoroutine(LowerForward());
         }
 
         private void SetColliders(bool state)
@@ -124,7 +124,7 @@ namespace Anims
                 collider.isKinematic = !state;
         }
 
-        private IEnumerator Test()
+        private IEnumerator LowerForward()
         {
             // Lowers "Forward" by 0.02 each frame for up to 0.3 s or until it reaches 0. The
             // amount depends on frame rate: about 18 frames at 60 fps lowers it by about 0.36.
