@@ -84,9 +84,14 @@ public class RaceRulesTests
             return waits;
         }
 
-        var host = Start(Levels(", \"DefaultAiMistakeRate\": 0, \"MinAiMistakeRate\": 0", "301.21"));
-        host.StartRace();
-        Assert.True(Waits(host, () => GamePlayManager.Instance.GetFinishedPlayers().Count == 3) > 0);
+        GameHost host;
+        // Obstacles on a straight stage, and a rising block that the turn before it leaves at 45 degrees.
+        foreach (var level in new[] { "301.21", "301.6.6" })
+        {
+            host = Start(Levels(", \"DefaultAiMistakeRate\": 0, \"MinAiMistakeRate\": 0", level));
+            host.StartRace();
+            Assert.True(Waits(host, () => GamePlayManager.Instance.GetFinishedPlayers().Count == 3) > 0);
+        }
 
         host = Start(Levels(", \"DefaultAiMistakeRate\": 1, \"MinAiMistakeRate\": 1", "301.21"));
         host.StartRace();
